@@ -1,0 +1,21 @@
+#region
+
+using Sce.PlayStation.Core;
+using Sce.PlayStation.Core.Input;
+
+#endregion
+
+namespace PSM_Pygmy_Lib
+{
+	//actually, this assignment of bits and the bit shifting is completely wasted - since I am
+	//testing against only one detector at a time. a simple enumeration list would have been just as
+	//good.
+	public enum DetectorType
+	{
+		TapDetector = (1 << 0),
+		LongPressDetector = (1 << 1),
+		DragDetector = (1 << 2),
+		PinchDetector = (1 << 3),
+		TouchUpDetector = (1 << 4)
+	}
+}

@@ -1,0 +1,8 @@
+namespace DorrevexLocalize
+{
+	public enum UILanguage
+	{
+		Japanese,
+		English,
+	};
+}

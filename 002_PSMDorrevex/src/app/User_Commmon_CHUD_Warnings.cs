@@ -1,0 +1,16 @@
+namespace PSM_Dorrevex
+{
+	/// ////////////////////////////////////////////////////////////////////////////////
+	/// Class - Wanings on the HUD eg. Danger, Watch Out!
+	/// ////////////////////////////////////////////////////////////////////////////////
+	public class CHUD_Warnings
+	{
+		public bool mbAlreadyShown;
+		public float mfShowTime = 3000;
+
+		public CHUD_Warnings ()
+		{
+		}
+	}
+
+}
