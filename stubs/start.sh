@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Starts Dorrevex on the PSM runtime stand-in, as the device would: builds the game, links
+# /Application to its package content (the build output) and /Documents to a writable folder
+# kept between runs, and runs EntryClass.Main with working directory /.
+# PSM_INPUT (input script), PSM_TRACE and PSM_LANGUAGE pass through.
+# Usage: PSM_INPUT=script.txt [PSM_TRACE=1] [PSM_LANGUAGE=ja-JP] bash stubs/start.sh
+set -e
+root=$(cd "$(dirname "$0")/.." && pwd)
+dotnet build "$root/002_PSMDorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo >&2
+out="$root/002_PSMDorrevex/bin/Release/net10.0"
+mkdir -p "$root/Documents"
+ln -sfn "$out" /Application
+ln -sfn "$root/Documents" /Documents
+[ -n "$PSM_INPUT" ] && export PSM_INPUT=$(realpath "$PSM_INPUT")
+cd /
+exec dotnet "$out/PSM_Dorrevex.dll"
