@@ -1,5 +1,6 @@
 // Stand-in for the PSM runtime (Sce.PlayStation.Core.Audio): sounds and music need their file; players keep their state and play nothing.
 using System;
+using System.Diagnostics;
 using System.IO;
 
 namespace Sce.PlayStation.Core.Audio
@@ -19,17 +20,29 @@ namespace Sce.PlayStation.Core.Audio
 
 	public class Sound
 	{
+		private double mdSeconds;
+
+		// The length of a PCM WAV: its data bytes (after the 44-byte header) over the byte rate at offset 28.
 		public Sound(string filename)
 		{
 			if (File.Exists(filename) == false)
 			{
 				throw new FileNotFoundException("File not found.", filename);
 			}
+			byte[] rgbHead = new byte[44];
+			long lLength;
+			using (FileStream pStream = File.OpenRead(filename))
+			{
+				lLength = pStream.Length;
+				pStream.ReadAtLeast(rgbHead, 44, false);
+			}
+			int iByteRate = BitConverter.ToInt32(rgbHead, 28);
+			mdSeconds = (iByteRate > 0) ? Math.Max(0, lLength - 44) / (double)iByteRate : 0.0;
 		}
 
 		public SoundPlayer CreatePlayer()
 		{
-			return new SoundPlayer();
+			return new SoundPlayer(mdSeconds);
 		}
 
 		public void Dispose()
@@ -37,13 +50,21 @@ namespace Sce.PlayStation.Core.Audio
 		}
 	}
 
+	// Plays nothing, but is Playing for the sound's length (at its PlaybackRate), then Stop, as on the device.
 	public class SoundPlayer
 	{
-		private SoundStatus meStatus = SoundStatus.Stop;
+		private double mdSeconds;
+		private Stopwatch mpPlayTime = new Stopwatch();
+
+		internal SoundPlayer(double dSeconds)
+		{
+			mdSeconds = dSeconds;
+			PlaybackRate = 1.0f;
+		}
 
 		public SoundStatus Status
 		{
-			get { return meStatus; }
+			get { return (mpPlayTime.IsRunning && (mpPlayTime.Elapsed.TotalSeconds * PlaybackRate < mdSeconds)) ? SoundStatus.Playing : SoundStatus.Stop; }
 		}
 
 		public float Volume { get; set; }
@@ -52,12 +73,12 @@ namespace Sce.PlayStation.Core.Audio
 
 		public void Play()
 		{
-			meStatus = SoundStatus.Playing;
+			mpPlayTime.Restart();
 		}
 
 		public void Stop()
 		{
-			meStatus = SoundStatus.Stop;
+			mpPlayTime.Reset();
 		}
 
 		public void Dispose()

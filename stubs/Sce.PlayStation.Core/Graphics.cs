@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Sce.PlayStation.Core.Imaging;
+using Sce.PlayStation.Core.Input;
 
 namespace Sce.PlayStation.Core.Graphics
 {
@@ -415,6 +416,7 @@ namespace Sce.PlayStation.Core.Graphics
 		}
 
 		// Ends the frame: waits for the next 1/60 s tick (the device's vsync), traces it, counts it.
+		// The input script is looked at every frame, so a PSM_INPUT set at start counts from frame 0.
 		public void SwapBuffers()
 		{
 			long lPeriod = Stopwatch.Frequency / 60;
@@ -428,7 +430,11 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				Console.WriteLine("frame " + miFrame + " draws " + miDrawCount + (mpDrawnNames.Count > 0 ? " " + string.Join(" ", mpDrawnNames) : ""));
 			}
-			miFrame++;
+			lock (InputScript.mpLock)
+			{
+				InputScript.Load();
+				miFrame++;
+			}
 			miDrawCount = 0;
 			mpDrawnNames.Clear();
 		}
