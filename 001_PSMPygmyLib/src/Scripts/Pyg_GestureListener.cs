@@ -12,19 +12,6 @@ using PSM_Pygmy_Lib;
 
 namespace PSM_Pygmy_Lib
 {
-	public delegate void GestureEvent_TouchDown(Vector2 dPos);
-	public delegate void GestureEvent_TapUp(Vector2 dPosDown, Vector2 dPosUp);
-	public delegate void GestureEvent_TouchUp(Vector2 dPosDown, Vector2 dPosUp);
-	public delegate void GestureEvent_DragStart(Vector2 dPos);
-	public delegate void GestureEvent_DragMove(Vector2 dPosMove);
-	public delegate void GestureEvent_DragEnd(Vector2 dPos, Vector2 dPosMove);
-	public delegate void GestureEvent_LongPStart(Vector2 dPos);
-	public delegate void GestureEvent_LongPMove(Vector2 dPosMove);
-	public delegate void GestureEvent_LongPCancel(Vector2 dPos, Vector2 dPosMove);
-	public delegate void GestureEvent_LongPEnd(Vector2 dPos, Vector2 dPosMove);
-	public delegate void GestureEvent_PinchStart(Vector2 dPos, Vector2 dPosSecond);
-	public delegate void GestureEvent_PinchMove(Vector2 dPos, Vector2 dPosSecond);
-	public delegate void GestureEvent_PinchEnd(Vector2 dPos, Vector2 dPosSecond);
 
 	public class Pyg_GestureListener
 	{

@@ -12,7 +12,7 @@ namespace PSM_Pygmy_Lib
 
         #region Derived Batch Class Methods
         public override void Init(int maxVertices,
-                                    bool bMultithreaded)
+                                    bool bMultithreaded = true)
         {
             base.Init(maxVertices, bMultithreaded);
 
