@@ -333,7 +333,7 @@ namespace PSM_Dorrevex
                                 newdanm.mfVelX = (float)Math.Cos(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfVelY = (float)Math.Sin(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfQVArcTan_Radians = 0;
-                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_UL]);
+                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_ROCKET_UL]);
                             }
                             if (shotQuadrant == 1)
                             {
@@ -344,7 +344,7 @@ namespace PSM_Dorrevex
                                 newdanm.mfVelX = (float)Math.Cos(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfVelY = (float)Math.Sin(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfQVArcTan_Radians = 0;
-                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_UR]);
+                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_ROCKET_UR]);
                             }
                             if (shotQuadrant == 2)
                             {
@@ -355,7 +355,7 @@ namespace PSM_Dorrevex
                                 newdanm.mfVelX = (float)Math.Cos(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfVelY = (float)Math.Sin(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfQVArcTan_Radians = 0;
-                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_DR]);
+                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_ROCKET_DR]);
                             }
                             if (shotQuadrant == 3)
                             {
@@ -366,7 +366,7 @@ namespace PSM_Dorrevex
                                 newdanm.mfVelX = (float)Math.Cos(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfVelY = (float)Math.Sin(newdanm.mfQArcTan_Radians) * 0.5f;
                                 newdanm.mfQVArcTan_Radians = 0;
-                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_DL]);
+                                newdanm.mpAnimState.ChangeAnimation(CUnitTama.pAnimTables[(int)CUnitTama.AnimStates.ANIM_ROCKET_DL]);
                             }
 
                             CUtil.mpTamaListRef.Add(newdanm);

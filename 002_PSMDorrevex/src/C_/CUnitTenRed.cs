@@ -358,8 +358,8 @@ namespace PSM_Dorrevex
 			
                         fTmp = (this.mfPosX - this.mfDestX)*(this.mfPosX - this.mfDestX) + (this.mfPosY - this.mfDestY)*(this.mfPosY - this.mfDestY);
                         if( fTmp < 32.0f*32.0f || CUtil.RandInterp(500)==0
-                            || mfPosX < -20.0f || mfPosX > CGameParamaters.giScreenWidth + 20
-                            || mfPosY < - 20.0f || mfPosY > CGameParamaters.giScreenHeight + 20)
+                            || mfPosX < -20.0f || mfPosX > 820.0f
+                            || mfPosY < - 20.0f || mfPosY > 570.0f)
                         {
                             this.mfDestX = this.mfPosX + CUtil.Rand % (150 *2) - 150;
                             this.mfDestY = this.mfPosY + CUtil.Rand % (150 *2) - 150;
@@ -558,8 +558,8 @@ namespace PSM_Dorrevex
 		    {//targetsarehe
 	                fTmp = (this.mfPosX - this.mfDestX)*(this.mfPosX - this.mfDestX) + (this.mfPosY - this.mfDestY)*(this.mfPosY - this.mfDestY);
                         if( fTmp < 32.0f*32.0f || CUtil.RandInterp(500)==0
-                            || mfPosX < -20.0f || mfPosX > CGameParamaters.giScreenWidth + 20
-                            || mfPosY < - 20.0f || mfPosY > CGameParamaters.giScreenHeight + 20)
+                            || mfPosX < -20.0f || mfPosX > 820.0f
+                            || mfPosY < - 20.0f || mfPosY > 570.0f)
                         {
                             this.mfDestX = this.mfPosX + CUtil.Rand % (150 *2) - 150;
                             this.mfDestY = this.mfPosY + CUtil.Rand % (150 *2) - 150;

@@ -178,7 +178,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Ten, posx, posy);
+				SpawnCreature(CDefines.TEN, posx, posy);
 				return;
 			}		
 			
@@ -188,7 +188,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.TenRuby, posx, posy);
+				SpawnCreature(CDefines.TEN_RED, posx, posy);
 				return;
 			}		
 			
@@ -200,7 +200,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Tamatukuri, posx, posy);
+				SpawnCreature(CDefines.TAMATUKURI, posx, posy);
 				return;
 			}
 			
@@ -212,7 +212,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Thirteen, posx, posy);
+				SpawnCreature(CDefines.THIRTEEN, posx, posy);
 				return;
 			}					
 			
@@ -229,7 +229,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Zusi, posx, posy);
+				SpawnCreature(CDefines.ZUSI, posx, posy);
 				return;
 			}					
 			
@@ -245,7 +245,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Gamou, posx, posy);
+				SpawnCreature(CDefines.GAMOU, posx, posy);
 				return;
 			}					
 			
@@ -257,7 +257,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.hana, posx, posy);
+				SpawnCreature(CDefines.HANA, posx, posy);
 				return;
 			}				
 			
@@ -270,7 +270,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Nawate, posx, posy);
+				SpawnCreature(CDefines.NAWATE, posx, posy);
 				return;
 			}				
 									
@@ -283,7 +283,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Konohana, posx, posy);
+				SpawnCreature(CDefines.KONOHANA, posx, posy);
 				return;
 			}					
 			else if( 
@@ -294,7 +294,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.NGK, posx, posy);
+				SpawnCreature(CDefines.NGK, posx, posy);
 				return;
 			}				
 			
@@ -307,7 +307,7 @@ namespace PSM_Dorrevex
 
 			)
 			{
-				SpawnCreature((int)CKindIndex.Koboreguchi, posx, posy);
+				SpawnCreature(CDefines.KOBOREGUCHI, posx, posy);
 				return;
 			}				
 			

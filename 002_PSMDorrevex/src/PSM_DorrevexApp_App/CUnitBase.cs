@@ -79,6 +79,61 @@ namespace PSM_Dorrevex
 		public const int DAMAGE_FLASH_TIME = 7;
 		public const float DAMAGE_FLASH_MOD = 1.0f;
 		
+		// miExistsFlag, miTakingDamagedFlag
+		public const int EXITS_ALIVE = 1;
+		public const int DEAD = 0;
+		public const int TAKING_DAMAGED_ON1 = 1;
+		
+		public enum UnitExistence
+		{
+			UNIT_NONE = DEAD,
+			UNIT_RENDER = EXITS_ALIVE,
+		}
+		
+		// miUnitState
+		public enum UnitStates
+		{
+			UNIT_WANDER,
+			UNIT_HUNGRY,
+			UNITSTATE_SEARCH = UNIT_WANDER,
+			UNITSTATE_EAT = UNIT_HUNGRY,
+			STATE_WANDER = UNIT_WANDER,
+			STATE_HUNGER = UNIT_HUNGRY,
+			GENYOU = UNIT_WANDER,
+			BAKU = UNIT_HUNGRY,
+		}
+		
+		// miAnimState
+		public enum AnimationStates
+		{
+			ANIM_STATE_MOVE,
+			EAT,
+			ATTACK,
+			STATE_WANDER = ANIM_STATE_MOVE,
+			EATING = EAT,
+			STATE_ATTACK = ATTACK,
+		}
+		
+		public enum AnimStates
+		{
+			ANIM_EAT = (int)AnimationStates.EAT,
+			ANIM_ATTACK = (int)AnimationStates.ATTACK,
+		}
+		
+		public enum AttackState
+		{
+			WANDERING = (int)AnimationStates.ANIM_STATE_MOVE,
+			EATING = (int)AnimationStates.EAT,
+			ATTACKING = (int)AnimationStates.ATTACK,
+		}
+		
+		public enum AIAnimStates
+		{
+			ANIM_STATE_WALK = (int)AnimationStates.ANIM_STATE_MOVE,
+			ANIM_STATE_EAT = (int)AnimationStates.EAT,
+			ANIM_STATE_FLOATING = (int)AnimationStates.ATTACK,
+		}
+		
 		
 		public List<int> mpEatList;
 		public List<int> mpTekiList;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PSM_Pygmy_Lib;
-using PSM_Pygmy_Lib.Pyg_Graphics;
+using static PSM_Pygmy_Lib.Pyg_Graphics;
 using Sce.PlayStation.Core.Graphics;
 
 namespace PSM_Dorrevex

@@ -361,7 +361,7 @@ namespace PSM_Dorrevex
                                 {
                                     CUnitEffect pEff = new CUnitEffect(291, 1);
                                     pEff.miExistsFlag = (int)(UnitExistence.UNIT_RENDER);
-                                    pEff.miUnitKind = (int)(UnitKindValues.UNITKIND_EFFECT_SPARK);
+                                    pEff.miUnitKind = CDefines.EFFE;
                                     pEff.miUnitKind2 = 291;
                                     pEff.mfSize = 1.0f;
                                     pEff.miAliveCount = 0;
@@ -434,10 +434,10 @@ namespace PSM_Dorrevex
                     if (fTempDist < CharPara.mpParams[miUnitID].miEatDistance_Squared && FoodTargetExists())
                     {
                         mfVV = 0.0f;
-                        if (mpLockFoodRef.miUnitKind == (int)(UnitKindValues.UNITKIND_NANOBOT) ||
+                        if (mpLockFoodRef.miUnitKind == CDefines.HANA ||
                             mpLockFoodRef.miUnitKind == 60 ||
-                            mpLockFoodRef.miUnitKind == (int)(UnitKindValues.UNITKIND_NANOBOT_SEED) ||
-                            mpLockFoodRef.miUnitKind == (int)(UnitKindValues.UNITKIND_NANOBOT_BUD))
+                            mpLockFoodRef.miUnitKind == CDefines.KONOHANA ||
+                            mpLockFoodRef.miUnitKind == CDefines.NAWATE)
                         {
                             //animate eating a nanobot
                             if (miAnimState == 0)
@@ -488,7 +488,7 @@ namespace PSM_Dorrevex
                             {
                                 CUnitEffect pEff = new CUnitEffect(291, 1);
                                 pEff.miExistsFlag = (int)(UnitExistence.UNIT_RENDER);
-                                pEff.miUnitKind = (int)(UnitKindValues.UNITKIND_EFFECT_SPARK);
+                                pEff.miUnitKind = CDefines.EFFE;
                                 pEff.miUnitKind2 = 291;
                                 pEff.mfSize = 1.0f;
                                 pEff.miAliveCount = 0;
@@ -529,7 +529,7 @@ namespace PSM_Dorrevex
                         {
                             CUnitEffect pEff = new CUnitEffect(291, 1);
                             pEff.miExistsFlag = (int)(UnitExistence.UNIT_RENDER);
-                            pEff.miUnitKind = (int)(UnitKindValues.UNITKIND_EFFECT_SPARK);
+                            pEff.miUnitKind = CDefines.EFFE;
                             pEff.miUnitKind2 = 291;
                             pEff.mfSize = 1.0f;
                             pEff.miAliveCount = 0;
@@ -575,7 +575,7 @@ namespace PSM_Dorrevex
                 CUnitEgg pEgg;
                 pEgg = new CUnitEgg(miUnitID, 0.0f, 0.0f);
                 pEgg.miExistsFlag = (int)(UnitExistence.UNIT_RENDER);
-                pEgg.miUnitKind = (int)(UnitKindValues.UNITKIND_THIRTEEN_TAMAGO);
+                pEgg.miUnitKind = CDefines.TAMAGO;
                 pEgg.miUnitKind2 = CharPara.mpParams[miUnitID].miKindOfEgg;
                 pEgg.mfPosX = mfPosX + CUtil.Rand%(CharPara.mpParams[miUnitID].miBirthFar*2)-CharPara.mpParams[miUnitID].miBirthFar;
                 pEgg.mfPosY = mfPosY + CUtil.Rand%(CharPara.mpParams[miUnitID].miBirthFar*2)-CharPara.mpParams[miUnitID].miBirthFar;

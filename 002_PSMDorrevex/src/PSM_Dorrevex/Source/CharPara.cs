@@ -7,6 +7,68 @@ namespace PSM_Dorrevex {
 		public const string DATA_FILE_PATH = "/Application/res/data/";
 		public const int NUM_PARAMS = 50;
 
+		// species rows of mpParams
+		public const int SwampTurtle = 0;
+		public const int DesertTurtle = 1;
+		public const int RiverTurtle = 2;
+		public const int MountainTurtle = 3;
+
+		public const int RedDesertTurtle = 4;
+		public const int RedMountainTurtle = 5;
+
+		public const int BlockTurtle = 6;
+		public const int ShellTurtle = 7;
+		public const int SwampTerrapin = 8;
+		public const int RiverTerrapin = 9;
+
+		public const int WhiteAnt = 10;
+		public const int Tiger = 11;
+		public const int Tatiana = 12;
+		public const int Platypus = 13;
+
+		public const int YakShark = 14;
+		public const int YakSnake = 15;
+		public const int YakScoprion = 16;
+		public const int DesertSandworm = 17;
+		public const int MountainSandworm = 18;
+		public const int SwampSandworm = 19;
+		public const int BlockSnake = 20;
+		public const int RiverSnake = 21;
+
+		public const int LavaToad = 22;
+		public const int DesertGrassTree = 23;
+		public const int SwampToad = 24;
+		public const int SaltForestToad = 25;
+		public const int MountainToad = 26;
+		public const int DarkBrownToad = 27;
+		public const int DesertToad = 28;
+		public const int RedDesertToad = 29;
+
+		public const int PropellaFlower = 30;
+		public const int RedFlower = 31;
+		public const int ArnicaFlower = 32;
+		public const int Diebus2Flower = 33;
+
+		public const int SaltMountainGrass = 34;
+		public const int CoronaGrass = 35;
+		public const int AdonisGrass = 36;
+		public const int MaleGlassGrass = 37;
+
+		public const int SaltMountainShrubForest = 38;
+		public const int InkiShrubForest = 39;
+		public const int DarkBrownShrubForest = 40;
+		public const int AngyoShrubForest = 41;
+
+		public const int CactusFlower = 42;
+		public const int OrchidCactus = 43;
+		public const int RedCactus = 44;
+		public const int UmbrellaGrasslandCactus = 45;
+
+		public const int TailorplantFly = 46;
+		public const int ArnicaFly = 47;
+		public const int ShabonBug = 48;
+		public const int WoodBug = 49;
+
 		public static CUnitParams[] mpParams;
 
 		public static int miMoriPow;

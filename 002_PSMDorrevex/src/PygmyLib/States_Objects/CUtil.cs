@@ -10,6 +10,76 @@ namespace PSM_Dorrevex
 {
 	public static class CUtil
 	{
+        // ユニットの種類（CDefinesの値）
+        public const int KIND_SEED = CDefines.TANE;
+        public const int KIND_TAMAGO = CDefines.TAMAGO;
+        public const int KIND_TEN = CDefines.TEN;
+        public const int KIND_TAMATUKURI = CDefines.TAMATUKURI;
+        public const int KIND_THIRTEEN = CDefines.THIRTEEN;
+        public const int KIND_ZUSI = CDefines.ZUSI;
+        public const int KIND_GAMOU = CDefines.GAMOU;
+        public const int KIND_TEN_RED = CDefines.TEN_RED;
+        public const int KIND_HANA = CDefines.HANA;
+        public const int KIND_NAWATE = CDefines.NAWATE;
+        public const int KIND_KONOHANA = CDefines.KONOHANA;
+        public const int KIND_NGK = CDefines.NGK;
+        public const int KIND_KOBOREGUCHI = CDefines.KOBOREGUCHI;
+        public const int KIND_YOUBUN_KARE = CDefines.KARE;
+        public const int KIND_SHITAI = CDefines.SHITAI;
+        public const int KIND_EFFECT = CDefines.EFFE;
+        public const int KIND_TAMA = CDefines.TAMA;
+        public const int KIND_TEKI_SUMI = CDefines.SUMI;
+        public const int KIND_TEKI_SUMIYOSHI = CDefines.SUMIYOSHI;
+        public const int KIND_TEKI_SUMINOE = CDefines.SUMINOE;
+        public const int KIND_TEKI_SUITA = CDefines.SUITA;
+        public const int KIND_TEKI_DAINICHI = CDefines.DAINICHI;
+        public const int KIND_TEKI_NAKAMOZU = CDefines.NAKAMOZU;
+        public const int KIND_TEKI_TANIYON = CDefines.TANIYON;
+        public const int KIND_TEKI_TONDABAYASHI = CDefines.TONDABAYASHI;
+        public const int KIND_TEKI_TUTENKAKU = CDefines.TUTENKAKU;
+        public const int KIND_TEKI_GURANSYATO = CDefines.GURANSYATO;
+        public const int KIND_TEKI_MARUBIRU = CDefines.MARUBIRU;
+        // CDefinesに無い種類（mpKindListLookupのキーと重ならない値）
+        public const int KIND_EFFECT_TAMA = 122;
+        public const int KIND_EFFECT_TAMAHIT = 123;
+        public const int KIND_TAMA_RED = 124;
+        public const int KIND_FIRE = 125;
+        public const int KIND_SNOW = 126;
+        public const int KIND_BIRDHIT = 127;
+        public const int KIND_TEKI_MISSION_BEGIN = 118;
+        public const int KIND_TEKI_EARTHQUAKE = 119;
+
+        // 種の基本のCharPara行
+        public const int CHARAE_TEN = CharPara.SwampTurtle;
+        public const int CHARAE_TEN_RED = CharPara.RedDesertTurtle;
+        public const int CHARAE_TAMATUKURI = CharPara.BlockTurtle;
+        public const int CHARAE_13 = CharPara.WhiteAnt;
+        public const int CHARAE_ZUSI = CharPara.YakShark;
+        public const int CHARAE_GAMOU = CharPara.LavaToad;
+        public const int CHARAE_HANA = CharPara.PropellaFlower;
+        public const int CHARAE_NAWATE = CharPara.SaltMountainGrass;
+        public const int CHARAE_KONOHANA = CharPara.SaltMountainShrubForest;
+        public const int CHARAE_NGK = CharPara.CactusFlower;
+        public const int CHARAE_KOBOREGUCHI = CharPara.TailorplantFly;
+
+        public enum Kinds
+        {
+            ZUSI = CDefines.ZUSI,
+            TAMAGO = CDefines.TAMAGO,
+            EFFECT = CDefines.EFFE,
+            GRASSEFFECT = (int)CUnitEffect.AnimStates.ANIM_KASU1,
+            NONE = 1501,
+            UNIT_SMALL = CDefines.HANA,
+            CARE = CDefines.SHITAI
+        }
+
+        public enum UnitIDs
+        {
+            PUCHI2 = CDefines.KONOHANA,
+            PUROPURO2 = CDefines.NAWATE,
+            KEMUSHI = CDefines.KASU1
+        }
+
         public const float PI_OVER_TWO = (float)(Math.PI / 2.0);
         public const float FOUR_OVER_TWOPI = 0.636942f;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Sce.PlayStation.Core;
 
 using PSM_Pygmy_Lib;
-using PSM_Pygmy_Lib.Pyg_Graphics;
+using static PSM_Pygmy_Lib.Pyg_Graphics;
 
 namespace PSM_Dorrevex
 {

@@ -117,18 +117,18 @@ namespace PSM_Dorrevex
             float f1 = 10.0f;
             Pyg_SpriteAnimation tmppSA1 = new Pyg_SpriteAnimation();
             tmppSA1.SetSpriteIndex(0);
-            tmppSA1.AddFrame(0, 0, (uint)0, f1);  //待機
-            tmppSA1.AddFrame(0, 1, (uint)0, f1);
-            tmppSA1.AddFrame(0, 2, (uint)0, f1);
-            tmppSA1.AddFrame(0, 3, (uint)0, f1);
-            tmppSA1.AddFrame(0, 4, (uint)0, f1);
-            tmppSA1.AddFrame(0, 5, (uint)0, f1);
+            tmppSA1.AddFrame(0, 0, 0, f1);  //待機
+            tmppSA1.AddFrame(0, 1, 0, f1);
+            tmppSA1.AddFrame(0, 2, 0, f1);
+            tmppSA1.AddFrame(0, 3, 0, f1);
+            tmppSA1.AddFrame(0, 4, 0, f1);
+            tmppSA1.AddFrame(0, 5, 0, f1);
             tmppSA1.mbLoopAnim = true;
             pAnimTables[(int)AnimStates.ANIM_IDLE] = tmppSA1;
 
             tmppSA1 = new Pyg_SpriteAnimation();
             tmppSA1.SetSpriteIndex(0);
-            tmppSA1.AddFrame(0, 4, (uint)(3), f1);
+            tmppSA1.AddFrame(0, 4, 3, f1);
             pAnimTables[(int)AnimStates.ANIM_SEED] = tmppSA1;
 
             f1 = 4.0f;
@@ -204,11 +204,11 @@ namespace PSM_Dorrevex
             /////////////////
             //状態
             /////////////////
-            if (miUnitState == (int)EUnitState.UNIT_NORMAL)
+            if (miUnitState == (int)UnitStates.UNIT_WANDER)
             {
                 if (mfPower < CharPara.mpParams[miUnitID].miHungerStartLimit)
                 {
-                    miUnitState = (int)EUnitState.UNIT_TIRED;
+                    miUnitState = (int)UnitStates.UNIT_HUNGRY;
                     ResetUnitStateCount();
                     miAnimState = (int)AnimStates.ANIM_IDLE;
                     ResetAnimStateCount();
@@ -235,7 +235,7 @@ namespace PSM_Dorrevex
                             //モンスターを調べる
                             foreach (int key in mpTekiList)
                             {
-                                CUnitList pList = CUtil.mpKindListLookup[key];
+                                if (!CUtil.mpKindListLookup.TryGetValue(key, out CUnitList pList)) continue;
                                 foreach (CUnitBase pBase in pList.mpUnits)
                                 {
                                     float f2 = (this.mfPosX - pBase.mfPosX) * (this.mfPosX - pBase.mfPosX) + (this.mfPosY - pBase.mfPosY) * (this.mfPosY - pBase.mfPosY);
@@ -303,12 +303,12 @@ namespace PSM_Dorrevex
                     }
                 }
             }
-            else if (miUnitState == (int)EUnitState.UNIT_TIRED)
+            else if (miUnitState == (int)UnitStates.UNIT_HUNGRY)
             {
                 IncrementUnitStateCount(fTimeInterp);
                 if (mfPower > CharPara.mpParams[miUnitID].miHungerEndLimit)
                 {
-                    miUnitState = (int)EUnitState.UNIT_NORMAL;
+                    miUnitState = (int)UnitStates.UNIT_WANDER;
                     ResetUnitStateCount();
                     miAnimState = (int)AnimStates.ANIM_IDLE;
                     ResetAnimStateCount();

@@ -5,7 +5,6 @@ using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;
 using PSM_Pygmy_Lib;
-using PSM_Pygmy_Lib.Pyg_Graphics;
 
 
 namespace PSM_Dorrevex

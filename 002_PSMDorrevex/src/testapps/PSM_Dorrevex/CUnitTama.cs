@@ -318,80 +318,55 @@ namespace PSM_Dorrevex
 					Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.bom29_sWAV, 1.0f, true );
 					
 					//それぞれのキャラクターにぶつかったか探す
-					LinkedListNode<CUnitBase> pNode;
 				
-					pNode = CUtil.mpKindListLookup[30].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[30].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[31].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[31].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[32].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[32].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[33].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[33].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[34].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[34].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[35].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[35].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[41].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[41].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
 					
-					pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[42].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[44].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[44].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
-					pNode = CUtil.mpKindListLookup[43].mpUnits.First;
-					while( pNode != null )
+					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[43].mpUnits )
 					{
-						CheckRocketHit( pNode.Value );
-						pNode = pNode.Next;
+						CheckRocketHit( pUnit );
 					}
 					
 					for( int i=0; i<8; i++ ) //Effects
@@ -479,80 +454,55 @@ namespace PSM_Dorrevex
 				Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.hit44_sWAV, 1.0f, true );
 				
 				//それぞれのキャラクターにぶつかったか探す
-				LinkedListNode<CUnitBase> pNode;
 			
-				pNode = CUtil.mpKindListLookup[30].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[30].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[31].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[31].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[32].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[32].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[33].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[33].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[34].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[34].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[35].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[35].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[41].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[41].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
 				
-				pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[42].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[44].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[44].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[43].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[43].mpUnits )
 				{
-					CheckBombHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckBombHit( pUnit );
 				}
 
 				CUnitEffect pEffect;
@@ -670,80 +620,55 @@ namespace PSM_Dorrevex
 				Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.hit44_sWAV, 1.0f, true );
 				
 				//それぞれのキャラクターにぶつかったか探す
-				LinkedListNode<CUnitBase> pNode;
 			
-				pNode = CUtil.mpKindListLookup[30].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[30].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[31].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[31].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[32].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[32].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[33].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[33].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[34].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[34].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[35].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[35].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[41].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[41].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
 				
-				pNode = CUtil.mpKindListLookup[40].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[42].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[44].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[44].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
-				pNode = CUtil.mpKindListLookup[43].mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[43].mpUnits )
 				{
-					CheckNuclearHit( pNode.Value );
-					pNode = pNode.Next;
+					CheckNuclearHit( pUnit );
 				}
 
 				CUnitEffect pEffect;
@@ -844,14 +769,11 @@ namespace PSM_Dorrevex
 				Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.tm2_slash002_sWAV, 1.0f, true );
 				
 				//それぞれのキャラクターにぶつかったか探す
-				LinkedListNode<CUnitBase> pNode;
 
-				pNode = CUtil.mpTekiListRef.mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpTekiListRef.mpUnits )
 				{
-					if( pNode.Value.miUnitKind != 102 && pNode.Value.miUnitKind != 113 )
-						CheckSpitHit( pNode.Value );
-					pNode = pNode.Next;
+					if( pUnit.miUnitKind != 102 && pUnit.miUnitKind != 113 )
+						CheckSpitHit( pUnit );
 				}
 				
 				//消える時あるエフェクト
@@ -946,26 +868,23 @@ namespace PSM_Dorrevex
 			if( miAliveCount >= 120 )
 			{
 				//それぞれのキャラクターにぶつかったか探す
-				LinkedListNode<CUnitBase> pNode;
 
-				pNode = CUtil.mpTekiListRef.mpUnits.First;
-				while( pNode != null )
+				foreach( CUnitBase pUnit in CUtil.mpTekiListRef.mpUnits )
 				{
-					if( pNode.Value.mfPosZ < -5 )
-						CheckAntiAirHit( pNode.Value );
-					pNode = pNode.Next;
+					if( pUnit.mfPosZ < -5 )
+						CheckAntiAirHit( pUnit );
 				}
 				
 				//消える時あるエフェクト
 				CUnitEffect pEffect;
 				int iEffectType = 0;
-				if( miUnitID == CCharParaLoader.CHAR_UNIT_ANTIAIR0 )
+				if( miUnitID == CharPara.SaltMountainGrass )
 					iEffectType = CUnitAgent.EFFECT1_ANTIAIR0;
-				if( miUnitID == CCharParaLoader.CHAR_UNIT_ANTIAIR1 )
+				if( miUnitID == CharPara.CoronaGrass )
 					iEffectType = CUnitAgent.EFFECT1_ANTIAIR1;
-				if( miUnitID == CCharParaLoader.CHAR_UNIT_ANTIAIR2 )
+				if( miUnitID == CharPara.AdonisGrass )
 					iEffectType = CUnitAgent.EFFECT1_ANTIAIR2;
-				if( miUnitID == CCharParaLoader.CHAR_UNIT_ANTIAIR3 )
+				if( miUnitID == CharPara.MaleGlassGrass )
 					iEffectType = CUnitAgent.EFFECT1_ANTIAIR3;
 				for( int i=0; i<4; i++ ) //Effects
 				{

@@ -77,6 +77,73 @@ namespace PSM_Dorrevex
 		public const int		TYPE_ANY		= 1002;
 	}
 	
+	// names the unit classes use for the kinds above
+	public enum EUnitKind
+	{
+		UK_TENRED				= CDefines.TEN_RED,
+		UK_EFFECT				= CDefines.EFFE,
+		UK_EGG					= CDefines.TAMAGO,
+		UK_KAITARYOU			= CDefines.HANA,
+		UK_NUKARYOU				= CDefines.SHITAI,
+		UK_WARARYOU				= CDefines.KONOHANA,
+		UK_SUNARYOU				= CDefines.NAWATE,
+		UK_KAKESU				= CDefines.ENEMY_TYPE_ANY,
+		
+		KIND_TAMATUKURI			= CDefines.TAMATUKURI,
+		KIND_TAMAGO				= CDefines.TAMAGO,
+		KIND_EFFECT_PANEL		= CDefines.EFFE,
+		KIND_PSITAMA			= CDefines.TAMA,
+		KIND_FOOD				= CDefines.HANA,
+		KIND_FOOD_WOOD			= CDefines.SHITAI,
+		KIND_FOOD_IRON			= CDefines.KONOHANA,
+		KIND_FOOD_STONE			= CDefines.NAWATE,
+		
+		KIND_KOBOREGUCHI		= CDefines.KOBOREGUCHI,
+		KIND_YASAIGI			= CDefines.TAMATUKURI,
+		KIND_MOONWORM			= CDefines.TEN,
+		KIND_GEJI				= CDefines.TEN_RED,
+		KIND_PRPR				= CDefines.SHITAI,
+		KIND_GUNSO				= CDefines.THIRTEEN,
+		KIND_GOKIBURI			= CDefines.ZUSI,
+		KIND_GUNSONEST			= CDefines.GAMOU,
+		KIND_YASAI				= CDefines.HANA,
+		KIND_SHIKZEMI			= CDefines.KONOHANA,
+		KIND_KAREI				= CDefines.NAWATE,
+		KIND_EFFECT				= CDefines.EFFE,
+	}
+	
+	public enum EUnitKindSub
+	{
+		KIND_ET_CATKFRAME		= CDefines.KASU1,
+	}
+	
+	public enum EEffectKind
+	{
+		EFFECT_MORI_MORI		= CDefines.KASU1,
+	}
+	
+	public static class CUnitAgent
+	{
+		public const int		UNIT_TAMA				= CDefines.TAMA_E;
+		public const int		UNIT2_TEKI_ROCKET		= CDefines.ROKET;
+		public const int		UNIT2_TEKI_BOMB			= CDefines.BOMB;
+		public const int		UNIT2_TEKI_NUCLEAR		= CDefines.NUCLEAR;
+		public const int		UNIT2_TEKI_SPIT			= CDefines.TAN;
+		public const int		UNIT2_TEKI_ANTI_AIR		= CDefines.TAIKU;
+		public const int		UNIT2_TEKI_HIT1			= CDefines.KASU1;
+		public const int		UNIT2_TEKI_SMOKE		= CDefines.KEMURI;
+		public const int		EFFECT1_SPIT			= (int)CUnitEffect.AnimStates.ANIM_TANPA;
+		public const int		EFFECT1_ANTIAIR0		= (int)CUnitEffect.AnimStates.ANIM_TANPAZ_1;
+		public const int		EFFECT1_ANTIAIR1		= (int)CUnitEffect.AnimStates.ANIM_TANPAZ_2;
+		public const int		EFFECT1_ANTIAIR2		= (int)CUnitEffect.AnimStates.ANIM_TANPAZ_3;
+		public const int		EFFECT1_ANTIAIR3		= (int)CUnitEffect.AnimStates.ANIM_TANPAZ_4;
+	}
+	
+	public enum UnitAnim
+	{
+		Idle,
+	}
+
 	public static class testasdf
 	{
 		public const int		poo				= 0;

@@ -12,6 +12,13 @@ namespace PSM_Dorrevex
 		public const int		FUKI_TEXT_SIZE		 	= 22;
 		public const int		FUKI_BIG_TEXT_SIZE 	= 44;
 		
+		// miStageLoaded（ステージ番号）
+		public enum MissionStageStates
+		{
+			MSTAGE_ZOKUICHALLENGE1	= 1,
+			MSTAGE_ERAINCHALLENGE1	= 2,
+		}
+		
 		// -------------------------------------------------- public
 	
 		public static float		mfStageCount			= 0f;		///<ステージごとのフレーム数をカウント。ステージ終了時に0に

@@ -6,7 +6,6 @@ using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Imaging;
-using PSM_Pygmy_Lib.Pyg_Graphics;
 
 namespace PSM_Dorrevex
 {

@@ -291,7 +291,7 @@ namespace PSM_Dorrevex
             // Die on -
             if (mfPower < 0)
             {
-                CUnitEffect newEffect = new CUnitEffect(303, (int)AnimEffectStates.TIGER_DIE);
+                CUnitEffect newEffect = new CUnitEffect(303, (int)CUnitEffect.AnimStates.ANIM_BAKUHA);
 
                 Pyg_SoundManager.mpInstance.PlaySound(CSoundEffects.bom17_b_sWAV, 1.0f, true);
                 
@@ -370,7 +370,7 @@ namespace PSM_Dorrevex
                     if (UnitStateCountEquals(40))
                     {
                         CUnitTama newEffect;
-                        newEffect = new CUnitTama(131, (int)AnimEffectStates.TAMA_TAMA);
+                        newEffect = new CUnitTama(131, (int)CUnitTama.AnimStates.ANIM_BOMB);
 
                         newEffect.miExistsFlag = 1;
                         newEffect.miUnitKind = 120;

@@ -16,7 +16,7 @@ namespace PSM_Dorrevex
 			miDestWidth = pParent.miDestWidth;
 			miDestHeight = pParent.miDestHeight;
 			
-			miUnitKind = (int)CUnitBase.ActionUnitKinds.SHITAI;
+			miUnitKind = CDefines.SHITAI;
 			miUnitKind2 = pParent.miUnitKind;
 			miUnitID = pParent.miUnitID;			
 			miUnitState_Count = 0;	

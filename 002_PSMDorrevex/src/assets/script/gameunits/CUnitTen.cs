@@ -48,7 +48,7 @@ namespace PSM_Dorrevex
 		
 		public CUnitTen(int unitID, float posx, float posy)
 		{
-			miUnitKind = (int)CUnitBase.ActionUnitKinds.TEN;
+			miUnitKind = CDefines.TEN;
 			miUnitID = unitID;
 			
 			mpRefSprite[0] = Pyg_Graphics.SpriteMgr.GetTileSprite(CharPara.mpParams[miUnitID].msSpriteName1);
@@ -328,7 +328,7 @@ namespace PSM_Dorrevex
 						if (FoodTargetExists())
 						{
 							mfVV = 0;
-							if (mpLockFoodRef.miUnitKind == (int)CUnitBase.ActionUnitKinds.FRUIT_BORED||mpLockFoodRef.miUnitKind == (int)CUnitBase.ActionUnitKinds.SHITAI||mpLockFoodRef.miUnitKind == (int)CUnitBase.ActionUnitKinds.POISONTROOM||mpLockFoodRef.miUnitKind == (int)CUnitBase.ActionUnitKinds.POISONTROOM_INTHEFRIDGE)
+							if (mpLockFoodRef.miUnitKind == CDefines.HANA||mpLockFoodRef.miUnitKind == CDefines.SHITAI||mpLockFoodRef.miUnitKind == CDefines.KONOHANA||mpLockFoodRef.miUnitKind == CDefines.NAWATE)
 							{
 								if (miAnimState==(int)CUnitBase.AnimationStates.ANIM_STATE_MOVE)
 								{
@@ -390,7 +390,7 @@ namespace PSM_Dorrevex
 									CUnitEffect pEffect;
 									pEffect = new CUnitEffect(291, 1);
 									pEffect.miExistsFlag = 1;
-									pEffect.miUnitKind = (int)CUnitBase.ActionUnitKinds.JUMPEFFECT;
+									pEffect.miUnitKind = CDefines.EFFE;
 									pEffect.miUnitKind2 = 291;
 									pEffect.mfSize = 1.0f;
 									pEffect.miAliveCount  = 0;
@@ -445,7 +445,7 @@ namespace PSM_Dorrevex
 								CUnitEffect pEffect;
 								pEffect = new CUnitEffect(291, 1);
 								pEffect.miExistsFlag = 1;
-								pEffect.miUnitKind = (int)CUnitBase.ActionUnitKinds.JUMPEFFECT;
+								pEffect.miUnitKind = CDefines.EFFE;
 								pEffect.miUnitKind2 = 291;
 								pEffect.mfSize = 1.0f;
 								pEffect.miAliveCount  = 0;
@@ -505,7 +505,7 @@ namespace PSM_Dorrevex
 						CUnitEgg pTenCand = new CUnitEgg(miUnitID, 0, 0);
 						
 						pTenCand.miExistsFlag = 1;
-						pTenCand.miUnitKind = (int)CUnitBase.ActionUnitKinds.TENDAMA;
+						pTenCand.miUnitKind = CDefines.TAMAGO;
 						pTenCand.miUnitKind2 = CharPara.mpParams[miUnitID].miKindOfEgg;
 						
 						pTenCand.mfPosX = mfPosX+CUtil.Rand%(CharPara.mpParams[miUnitID].miBirthFar*2)-CharPara.mpParams[miUnitID].miBirthFar;								

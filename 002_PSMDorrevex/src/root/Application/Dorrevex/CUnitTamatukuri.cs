@@ -312,11 +312,11 @@ namespace PSM_Dorrevex
 			TekiScan_Type1 ();
 
 			// If too hungry, search for food. YES, WE'RE SEARCHING. But do take time to dodge
-			if (miUnitState == (int)AIUnitStates.UNIT_STATE_CHILL)
+			if (miUnitState == (int)UnitStates.UNIT_WANDER)
 			{
 				if (mfPower < CharPara.mpParams[miUnitID].miHungerStartLimit)
 				{
-					miUnitState = (int)AIUnitStates.UNIT_STATE_COMBAT;
+					miUnitState = (int)UnitStates.UNIT_HUNGRY;
 					ResetUnitStateCount();
 					miAnimState = (int)AIAnimStates.ANIM_STATE_WALK;
 					ResetAnimStateCount();
@@ -397,12 +397,12 @@ namespace PSM_Dorrevex
 				}
 			}
 			// If too hungry, search for food.
-			if (miUnitState == (int)AIUnitStates.UNIT_STATE_COMBAT)
+			if (miUnitState == (int)UnitStates.UNIT_HUNGRY)
 			{
 				IncrementUnitStateCount (fTimeInterp);
 				if (mfPower > CharPara.mpParams[miUnitID].miHungerEndLimit)
 				{
-					miUnitState = (int)AIUnitStates.UNIT_STATE_CHILL;
+					miUnitState = (int)UnitStates.UNIT_WANDER;
 					ResetUnitStateCount();
 					miAnimState = (int)AIAnimStates.ANIM_STATE_WALK;
 					ResetAnimStateCount();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PSM_Pygmy_Lib;
-using PSM_Pygmy_Lib.Pyg_Graphics;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 
@@ -344,14 +343,14 @@ namespace PSM_Dorrevex
 
 			// Start Behaviour Tree
 			
-			if (miUnitState == (int)UnitState.NORMAL)
+			if (miUnitState == (int)UnitStates.UNIT_WANDER)
 			{
 				// Time to eat?
 				if (mfPower < CharPara.mpParams[miUnitID].miHungerStartLimit)
 				{
 					// Start eating
 					
-					miUnitState = (int)UnitState.HUNGRY;
+					miUnitState = (int)UnitStates.UNIT_HUNGRY;
                     ResetUnitStateCount ();
 					miAnimState = (int)AttackState.WANDERING;
 					ResetAnimStateCount ();					
@@ -466,7 +465,7 @@ namespace PSM_Dorrevex
 			
 			// Hungry
 			
-			if(miUnitState == (int)UnitState.HUNGRY)
+			if(miUnitState == (int)UnitStates.UNIT_HUNGRY)
 			{
 				IncrementUnitStateCount (fTimeInterp);
 
@@ -474,7 +473,7 @@ namespace PSM_Dorrevex
 				
 				if(mfPower > CharPara.mpParams[miUnitID].miHungerEndLimit)
 				{
-					miUnitState = (int)UnitState.NORMAL;
+					miUnitState = (int)UnitStates.UNIT_WANDER;
                     ResetUnitStateCount ();
 					miAnimState = (int)AttackState.WANDERING;
 					ResetAnimStateCount ();					

@@ -9,8 +9,6 @@ using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
 
 using PSM_Pygmy_Lib;
-using PSM_Pygmy_Lib.Pyg_Math;
-using PSM_Pygmy_Lib.Pyg_Graphics;
 
 namespace PSM_Dorrevex
 {
