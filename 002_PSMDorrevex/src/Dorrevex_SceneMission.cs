@@ -31,9 +31,9 @@ namespace PSM_Dorrevex {
 		private const int STATE_MISN_OPEN_BOOK		= 4;
 		private const int STATE_MISN_RUNNING		= 100;
 		
-		private const int NEXT_SCENE_TITLE			= 3;
-		private const int NEXT_SCENE_BICHO			= 5;
-		private const int NEXT_SCENE_ERROR			= 6;
+		private const int NEXT_SCENE_TITLE			= CUtil.CHALLENGE;	// 3
+		private const int NEXT_SCENE_BICHO			= CUtil.BOOK;		// 5
+		private const int NEXT_SCENE_ERROR			= CUtil.ERROR;		// 6
 		
 		private const string STAGE_FILE_PATH		= "/Application/res/stage/";
 		
@@ -224,8 +224,8 @@ namespace PSM_Dorrevex {
 		}
 		
 		private void StartBGM() {
-			if(CUtil.bPlayZaldenorMusic) {
-				Pyg_MusicManager.mpInstance.PlayMusic(CMusicIDs.zaldenor_kyoujuu_1);
+			if(CUtil.bPlaySakamotoMusic) {
+				Pyg_MusicManager.mpInstance.PlayMusic(CMusicIDs.sakamoto_kyoujuu_1);
 				return;
 			}
             if(miStageNum == 1) {
@@ -482,6 +482,13 @@ namespace PSM_Dorrevex {
 					break;
 			}
 			
+		}
+		
+		public override void UpdateLoop() {
+			while(mbStopUpdate == false) {
+				SystemEvents.CheckEvents();
+				UpdateScene();
+			}
 		}
 		#endregion
 		
@@ -1328,7 +1335,7 @@ namespace PSM_Dorrevex {
 			
 			mpMissionChecks = new CMissionEnd();
 			mdelClearCheck = mpMissionChecks.GetClearDelegate(miStageNum);
-			mdelFailCheck  = mpMissionChecks.GetFailDelegate(miState);
+			mdelFailCheck  = mpMissionChecks.GetFailDelegate(miStageNum);
 			
 			mfEndCount = 0;
 			

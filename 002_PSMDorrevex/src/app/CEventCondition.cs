@@ -8,6 +8,27 @@ using Sce.PlayStation.Core.Input;
 using PSM_Pygmy_Lib;
 namespace PSM_Dorrevex
 {
+	public enum ConditionTypes
+	{
+		NONE,
+		
+		TimeRange,
+		UnitTypeInZone,		// あるタイプのユニットがエリア内に存在
+		UnitTypeNotInZone,
+		
+		AlwaysTrue,
+		
+		ZoomIn,
+		BoolIsFalse,
+		BoolIsTrue,
+	};
+	
+	public enum FukidashiAlign
+	{
+		Left,
+		Centered,
+	};
+	
     // CEventCondition abstract class
     public abstract class CEventCondition
     {

@@ -264,20 +264,20 @@ namespace PSM_Dorrevex
             mpPrevScene = mpCurrentScene;
             switch (mpCurrentScene.miNextScene)
             {
-                case CMenuScene.BOOK_SCENE:
+                case CUtil.BOOK:
                     {
                         CBookScene pBookScene = new CBookScene();
-                        pBookScene.miPrevScene = CMenuScene.MISSION_SCENE;
+                        pBookScene.miPrevScene = CUtil.MISSION;
                         mpCurrentScene = pBookScene;
                         break;
                     }
-                case CMenuScene.TITLE_SCENE:
+                case CUtil.TITLE:
                     break;
-                case CMenuScene.CHALLENGE_SCENE:
+                case CUtil.CHALLENGE:
                     break;
-                case CMenuScene.MISSION_SCENE:
+                case CUtil.MISSION:
                     break;
-                case CMenuScene.TEST_FIELD_SCENE:
+                case CUtil.TEST:
                     break;
                 default:
                     mpCurrentScene = null;
@@ -303,7 +303,7 @@ namespace PSM_Dorrevex
             mpCurrentScene.Destroy();
             if (Pyg_Debug.mbDebug_SceneSwitchText) { Console.WriteLine("\t\t\t\t\t----- PREV SCENE RECOVER FROM STANDBY -----"); }
             mpCurrentScene = mpPrevScene;
-            mpCurrentScene.miState = CScene.S_EXECUTING;
+            mpCurrentScene.miState = Pyg_Scene.STATE_RUNNING;
             Pyg_Graphics.BatchMgr.ResetBatchQueueAndDrawData();
             mpPrevScene = null;
             if (Pyg_Debug.mbDebug_SceneSwitchText) { Console.WriteLine("\t\t\t\t\t----- PREV SCENE RECOVER FINISHED-----"); }
@@ -330,24 +330,24 @@ namespace PSM_Dorrevex
             Pyg_Graphics.BatchMgr.ResetBatchQueueAndDrawData();
             switch (mpCurrentScene.miNextScene)
             {
-                case CMenuScene.TEST_FIELD_SCENE:
+                case CUtil.TEST:
                     mpCurrentScene = new CTestScene();
                     break;
-                case CMenuScene.TITLE_SCENE:
+                case CUtil.TITLE:
                     mpCurrentScene = new CTitleScene();
                     break;
-                case CMenuScene.CHALLENGE_SCENE:
+                case CUtil.CHALLENGE:
                     mpCurrentScene = new CChallengeScene();
                     break;
-                case CMenuScene.BOOK_SCENE:
+                case CUtil.BOOK:
                     mpCurrentScene = new CBookScene();
                     break;
-                case CMenuScene.MISSION_SCENE:
+                case CUtil.MISSION:
                     int iStageNum = ((CChallengeScene)mpCurrentScene).miNextStage;
                     mpCurrentScene = new CMissionScene();
                     ((CMissionScene)mpCurrentScene).miStageNum = iStageNum;
                     break;
-                case CMenuScene.ERROR_SCENE:
+                case CUtil.ERROR:
                     mpCurrentScene = new CErrorScene();
                     break;
                 default:
@@ -370,17 +370,17 @@ namespace PSM_Dorrevex
                     {
                         case 1:
                             break;
-                        case CScene.S_EXECUTING:
+                        case Pyg_Scene.STATE_RUNNING:
                             RenderScene();
                             break;
-                        case CScene.S_LOADING:
+                        case CUtil.SCENE_LOADING:
                             mpCurrentScene.Loading();
                             break;
-                        case CScene.S_SCENE_SWITCH_NORMAL:
+                        case CUtil.SCENE_DOSTANDBY:
                             //normal scene switch sequence
                             StandByAndSwitchScene();
                             break;
-                        case CScene.S_SCENE_SWITCH_BACK:
+                        case CUtil.SCENE_STANDBYFINISH:
                             //switch back scene with recovery sequence
                             RenderScene();
                             if (mpPrevScene == null)

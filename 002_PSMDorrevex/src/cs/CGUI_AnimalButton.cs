@@ -62,6 +62,9 @@ namespace PSM_Dorrevex {
     //2 = touched, anim finished, animal pet playing?
     //3 = untouched
     public int     miState;
+	public const int GUI_STATE_SELECTED = 1;
+	public const int GUI_STATE_ACTIVE = 2;
+	public const int GUI_STATE_IDLE = 3;
 
     private PSM_Pygmy_Lib.Pyg_GestureListener mpListener;
     private bool mbShowing = true;

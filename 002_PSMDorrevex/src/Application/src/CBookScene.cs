@@ -76,7 +76,7 @@ namespace PSM_Dorrevex
 				miState = STATE_RUNNING;	
 			} else {
 				CErrorScene.ErrorType = DorrevexError.ERROR_DATA_CORRUPT;
-				miNextScene = CDorrevexMain.SCENE_ERROR;
+				miNextScene = CUtil.ERROR;
 				miState = STEP_BOOK_WAIT;
 			}
 		}
@@ -175,7 +175,7 @@ namespace PSM_Dorrevex
 		private void LoadTextures()
 		{
 			Pyg_Graphics.TextureMgr.LoadTexture("Application/res/image/Combined1/book.png", PixelFormat.Rgba);
-			Pyg_Graphics.TextureMgr.LoadTexture("Application/res/image/Combined1/book2.png", PixelFormat.Rgba4);
+			Pyg_Graphics.TextureMgr.LoadTexture("Application/res/image/Combined1/book2.png", PixelFormat.Rgba4444);
 		}
 		
 		protected override void UnloadTextures()
@@ -266,7 +266,7 @@ namespace PSM_Dorrevex
 					mpBtnAnimals[iRow*NUM_COLS+iCol].Create(mpButtonSharedBatch, mpAnimalsSharedBatch, listenRect, listenRect, posRect);
 					mpBtnAnimals[iRow*NUM_COLS+iCol].SetZDepth( 0.7f );
 					
-					if(CSaveData.miUnlockedAshu[iRow*NUM_COLS+iCol] == CSaveData.LOCKED)
+					if(CSaveData.miUnlockedAshu[iRow*NUM_COLS+iCol] == CSaveData.UNLOCK_STATUS_LOCKED)
 						mpBtnAnimals[iRow*NUM_COLS+iCol].mbLocked = true;
 					
 					fStartX += (68);
@@ -380,12 +380,12 @@ namespace PSM_Dorrevex
 			if(listenRect.Contains(v2Final))
 			{
 				Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.cursor11_sWAV, 1f, true );
-				if(miPrevScene == CDorrevexMain.SCENE_INFO) {
+				if(miPrevScene == CUtil.MISSION) {
 					miNextScene = miPrevScene;
 					Pyg_Text.SetTextColor(255,255,255);
 				}
 				else
-					miNextScene = CDorrevexMain.SCENE_SELECT;
+					miNextScene = CUtil.CHALLENGE;
 				
 				miStep = STEP_BOOK_FADEOUT;
 			}

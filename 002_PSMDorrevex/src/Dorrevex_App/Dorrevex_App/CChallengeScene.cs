@@ -15,6 +15,8 @@ namespace PSM_Dorrevex
 		const int STEP_CHLG_SHOW_OPENNING	= 4;
 		const int STEP_CHLG_SHOW_ENDING		= 5;
 		
+		const int STATE_FADEOUT				= STATE_FINISH;
+		
 		const int NUM_CHALLENGE_BUTTONS 	= 10;
 		const int NUM_MENU_BUTTONS			= 8;
 		
@@ -120,7 +122,7 @@ namespace PSM_Dorrevex
 			{	
 				CErrorScene.ErrorType = DorrevexError.ERROR_DATA_CORRUPT;
 
-				miNextScene = ENUM_SCENE.SCENE_ERROR;
+				miNextScene = CUtil.ERROR;
 				miState = STATE_FADEOUT;
 			}
         }
@@ -501,7 +503,7 @@ namespace PSM_Dorrevex
 			
 			if( pRect.Contains( v2Final ) )
 			{
-				miNextScene = ENUM_SCENE.SCENE_MAIN;
+				miNextScene = CUtil.TITLE;
 				miStep = STEP_CHLG_FADEOUT;
 			}
 		}
@@ -532,7 +534,7 @@ namespace PSM_Dorrevex
 			
 			if( pRect.Contains( v2Final ) )
 			{
-				miNextScene = ENUM_SCENE.SCENE_ZUKAN;
+				miNextScene = CUtil.BOOK;
 				miStep = STEP_CHLG_FADEOUT;
 			}
 		}
@@ -815,7 +817,7 @@ namespace PSM_Dorrevex
 				if(mpStageSelector.mbMoveNextStage==true)
 				{
 					miNextStage = mpStageSelector.SelectedItem + 1;
-					miNextScene = ENUM_SCENE.SCENE_GAME;
+					miNextScene = CUtil.MISSION;
 					miStep = STEP_CHLG_FADEOUT;
 				}
 			}
@@ -835,7 +837,7 @@ namespace PSM_Dorrevex
 						if( (iButton == BI_CAMPAIGN1 || iButton == BI_CAMPAIGN2 || iButton == BI_CAMPAIGN3 || iButton == BI_FREE)==true)
 						{
 							miNextStage = 50 + iButton + 1;
-							miNextScene = ENUM_SCENE.SCENE_GAME;
+							miNextScene = CUtil.MISSION;
 							miStep = STEP_CHLG_FADEOUT;
 						}
 					}
@@ -938,7 +940,7 @@ namespace PSM_Dorrevex
 						{
 							CErrorScene.ErrorType = DorrevexError.ERROR_NO_SPACE;
 
-							miNextScene = ENUM_SCENE.SCENE_ERROR;
+							miNextScene = CUtil.ERROR;
 							miState = STATE_FADEOUT;
 						}
 					}

@@ -12,6 +12,9 @@ namespace PSM_Dorrevex {
 		public const string TEMP_WRITE_FILE_PATH = @"/Documents/temp/";
 		public const int NUM_UNLOCKABLE_STAGES = 58;
 		public const int NUM_UNLOCKABLE_SPECIES = 50;
+		// 解放状態（ファイルには0か1のみ）
+		public const int UNLOCK_STATUS_LOCKED = 0;
+		public const int UNLOCK_STATUS_UNLOCKED__NOT_YET_VIEWED = 1;
 
 		//Public Arrays
 		public static int []miUnlockedAshu = new int[NUM_UNLOCKABLE_SPECIES];

@@ -15,6 +15,9 @@ namespace PSM_Dorrevex
 {
 	public class CTestScene : CDorrevex_SceneBase
 	{
+		const int siLOADING = STATE_LOADING;
+		const int siRUNNING = STATE_RUNNING;
+
 		public CTestGamou[]			mpGamouTan;
 		public Pyg_GestureListener	mpListener;
 

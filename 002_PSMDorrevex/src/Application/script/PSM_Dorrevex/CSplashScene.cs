@@ -40,6 +40,11 @@ namespace PSM_Dorrevex
 		private const int STEP_LOGO_ZALMEVO_SHOW = 23;
 		private const int STEP_LOGO_ZALMEVO_FADEOUT = 24;
 		private const int STEP_LOGO_ZALMEVO_WAIT = 25;
+		private const int STEP_IDLE = 0;
+
+		private const int STATE_INIT = STATE_START;
+		private const int STATE_IDLE_INIT = STATE_FINISH;
+		private const int STATE_IDLE_LOADING = STATE_LOADING;
 #endregion
 
 
@@ -1000,7 +1005,7 @@ namespace PSM_Dorrevex
 						Pyg_SoundManager.mpInstance.Volume = 1.0f;
 						mfFrameCount = 0.0f;
 						miStep = STEP_IDLE;
-						miNextScene = SCENE_TITLE;
+						miNextScene = CUtil.TITLE;
 						miState = STATE_IDLE_INIT;
 					}
 				}

@@ -17,6 +17,10 @@ namespace PSM_Dorrevex
         public const int        STEP_TITLE_FADEOUT = 3;
         public const int        STEP_TITLE_SHOW_HELP = 4;
         public const int        STEP_TITLE_SHOW_CREDIT = 5;
+
+		public const int		STATE_TOUCH_MESSAGE = STATE_LOADING;
+		public const int		STATE_TOUCH_WAIT = STATE_FINISH;
+		public const int		STATE_WAIT_ERROR = STATE_FINISH;
 		
 		
 		// *****************************
@@ -129,7 +133,7 @@ namespace PSM_Dorrevex
                     CErrorScene.ErrorType = DorrevexError.ERROR_DATA_CORRUPT;
                 }
 
-                miNextScene = SCENE_ERROR;
+                miNextScene = CUtil.ERROR;
                 miState = STATE_WAIT_ERROR;
             }
         }
@@ -432,7 +436,7 @@ namespace PSM_Dorrevex
             {
                 DisableAllButtons();
                 Pyg_SoundManager.mpInstance.PlaySound(CSoundEffects.cursor11_sWAV, 1.0f, true);
-                miNextScene = SCENE_TRANSITION;
+                miNextScene = CUtil.CHALLENGE;
                 miStep = STEP_TITLE_FADEOUT;
             }
         }
@@ -477,7 +481,7 @@ namespace PSM_Dorrevex
                     break;
                 }
                 mbOverrideSavedLanguage = true;
-                miNextScene = SCENE_TITLE;
+                miNextScene = CUtil.TITLE;
                 miStep = STEP_TITLE_FADEOUT;
             }
         }

@@ -98,6 +98,14 @@ namespace PSM_Dorrevex {
         public const int STEP_OUT = 3;
         public const int STEP_NONE = 4;
 
+		// ミッションシーンでの呼び名
+		public const int STATE_NORMAL = STATE_IDLE;
+		public const int STATE_GIVE_UP = STATE_SHOW_GIVEUP;
+		public const int STATE_BOOK = STATE_SHOW_BOOK;
+		public const int STATE_MISSION = STATE_SHOW_MISSION;
+		public const int STATE_CHART = STATE_SHOW_CHART;
+		public const int STEP_1_GROW = STEP_IN;
+
         public const float OBI_HEIGHT = 61.0f;
         
         private PSM_Pygmy_Lib.Pyg_GestureListener mpScreenTapListener;
