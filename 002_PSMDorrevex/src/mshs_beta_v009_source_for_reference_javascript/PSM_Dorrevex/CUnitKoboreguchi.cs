@@ -235,7 +235,7 @@ namespace PSM_Dorrevex
                             //モンスターを調べる
                             foreach (int key in mpTekiList)
                             {
-                                if (!CUtil.mpKindListLookup.TryGetValue(key, out CUnitList pList)) continue;
+                                CUnitList pList = (key == CDefines.ENEMY_TYPE_ANY) ? CUtil.mpTekiListRef : CUtil.mpKindListLookup[key];
                                 foreach (CUnitBase pBase in pList.mpUnits)
                                 {
                                     float f2 = (this.mfPosX - pBase.mfPosX) * (this.mfPosX - pBase.mfPosX) + (this.mfPosY - pBase.mfPosY) * (this.mfPosY - pBase.mfPosY);
