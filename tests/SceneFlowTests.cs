@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Dorrevex.Tests
 {
+	[Collection("PSM touch")]	// the PSM statics (graphics, touch) are shared with LibraryTests
 	public class SceneFlowTests
 	{
 		// The menu the player leaves; never loaded here, so there is nothing of it to destroy.
@@ -25,7 +26,10 @@ namespace Dorrevex.Tests
 		public void CreateNextScene_CreatesTheSceneTheIdNames(int iNextScene, Type pExpected)
 		{
 			DorrevexApp_Single pApp = new DorrevexApp_Single();
-			new Pyg_Graphics().Init(PixelFormat.Rgba, PixelFormat.Depth24Stencil8);
+			if (Pyg_Graphics.mpInstance == null)
+			{
+				new Pyg_Graphics().Init(PixelFormat.Rgba, PixelFormat.Depth24Stencil8);
+			}
 			UnloadedChallengeScene pChallenge = new UnloadedChallengeScene();
 			pChallenge.miNextStage = 12;
 			pChallenge.miNextScene = iNextScene;
