@@ -6,7 +6,7 @@
 # Usage: PSM_INPUT=script.txt [PSM_TRACE=1] [PSM_LANGUAGE=ja-JP] bash stubs/start.sh
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
-dotnet build "$root/002_PSMDorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo >&2
+dotnet build "$root/002_PSMDorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo -clp:ErrorsOnly >&2
 out="$root/002_PSMDorrevex/bin/Release/net10.0"
 mkdir -p "$root/Documents"
 ln -sfn "$out" /Application
