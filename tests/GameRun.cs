@@ -12,42 +12,25 @@ namespace PSM_Dorrevex.Tests
 	// /Documents a writable folder, EntryClass.Main runs from /, driven by an input script.
 	public static class GameRun
 	{
-		public static readonly string Documents = Path.Combine(Path.GetTempPath(), "dorrevex_documents");
+		public static readonly string Documents = Path.Combine(Path.GetTempPath(), "dorrevex_documents_" + Environment.ProcessId);
 
-		// Fresh /Documents (as on a new device), unless bKeepDocuments.
-		public static void MapDevice(bool bKeepDocuments)
+		// The device's folders, as stubs/start.sh maps them, but in a mount namespace of the run's own, so that
+		// runs don't disturb each other: /Application is the package content, /Documents a fresh folder unless bKeepDocuments.
+		const string MAP_DEVICE = "for d in /Application /Documents; do [ -e $d ] || { rm -f $d; mkdir $d; }; done; "
+			+ "mount --bind \"$0\" /Application && mount --bind \"$1\" /Documents && cd / && exec dotnet /Application/PSM_Dorrevex.dll";
+
+		// Runs the game to the script's quit; returns what it printed (with the frame trace).
+		public static string Play(string strScript, string strLanguage = "en-US", bool bKeepDocuments = false)
 		{
 			if (!bKeepDocuments && Directory.Exists(Documents))
 			{
 				Directory.Delete(Documents, true);
 			}
 			Directory.CreateDirectory(Documents);
-			Link("/Application", AppContext.BaseDirectory.TrimEnd('/'));
-			Link("/Documents", Documents);
-		}
-
-		static void Link(string strLink, string strTarget)
-		{
-			if (File.Exists(strLink) || Directory.Exists(strLink))
-			{
-				if (new FileInfo(strLink).LinkTarget == strTarget)
-				{
-					return;
-				}
-				File.Delete(strLink);
-			}
-			File.CreateSymbolicLink(strLink, strTarget);
-		}
-
-		// Runs the game to the script's quit; returns what it printed (with the frame trace).
-		public static string Play(string strScript, string strLanguage = "en-US", bool bKeepDocuments = false)
-		{
-			MapDevice(bKeepDocuments);
-			string strScriptPath = Path.Combine(Path.GetTempPath(), "dorrevex_input.txt");
+			string strScriptPath = Documents + ".input";
 			File.WriteAllText(strScriptPath, strScript);
 
-			ProcessStartInfo pInfo = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "PSM_Dorrevex.dll"));
-			pInfo.WorkingDirectory = "/";
+			ProcessStartInfo pInfo = new ProcessStartInfo("unshare", new string[] { "-m", "--propagation", "private", "sh", "-c", MAP_DEVICE, AppContext.BaseDirectory, Documents });
 			pInfo.RedirectStandardOutput = true;
 			pInfo.RedirectStandardError = true;
 			pInfo.Environment["PSM_INPUT"] = strScriptPath;
