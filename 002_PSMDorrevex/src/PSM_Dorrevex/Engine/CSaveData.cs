@@ -378,7 +378,6 @@ namespace PSM_Dorrevex {
 
 		public static bool SaveMoriPowerToDisk() {
 			TextWriter SaveFileWriter;
-			SaveFileWriter = new StreamWriter(@"/Documents/moripow.dat", false);
 
 			if(miMoriPow < 0) {
 				miMoriPow = 0;
@@ -391,6 +390,7 @@ namespace PSM_Dorrevex {
 
 			//Write to Disk
 			try {
+				SaveFileWriter = new StreamWriter(@"/Documents/moripow.dat", false);
 				SaveFileWriter.Write(strMoriPowToWrite);
 			} catch(System.Exception) {
 				return true;
@@ -427,10 +427,10 @@ namespace PSM_Dorrevex {
 			}
 
 			TextWriter SaveFileWriter;
-			SaveFileWriter = new StreamWriter(CURRENT_DATA_FILE_PATH + strCurrentFileName, false);
 
 			//Write to Disk
 			try {
+				SaveFileWriter = new StreamWriter(CURRENT_DATA_FILE_PATH + strCurrentFileName, false);
 				SaveFileWriter.Write(strUnlocksToWrite);
 			} catch(System.Exception) {
 				return true;
@@ -467,10 +467,10 @@ namespace PSM_Dorrevex {
 			}
 
 			TextWriter SaveFileWriter;
-			SaveFileWriter = new StreamWriter(CURRENT_DATA_FILE_PATH + strCurrentFileName, false);
 
 			//Write to Disk
 			try {
+				SaveFileWriter = new StreamWriter(CURRENT_DATA_FILE_PATH + strCurrentFileName, false);
 				SaveFileWriter.Write(strUnlocksToWrite);
 			} catch(System.Exception) {
 				return true;
