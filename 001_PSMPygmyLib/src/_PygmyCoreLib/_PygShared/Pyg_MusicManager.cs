@@ -194,6 +194,7 @@ namespace PSM_Pygmy_Lib
 
 			mpPlayer.Play();
 			miCurrentBGMIdx = songID;
+			Console.WriteLine("Music: " + filename);
 		}
 
 		//compatibility layer: this is what you should call. this will convert your filename to the bar index
