@@ -17,7 +17,6 @@ namespace PSM_Dorrevex
 		
 		const float EAT_SEARCH_RANGE = 100.0f;	// この距離のタマゴ・タネに吸い込まれる
 		const float EAT_DISTANCE = 8.0f;
-		const int LIFE_TIME = 600;				// 誰にも食べられなければ消える
 		
 		public CUnitYoubun(bool bNormal, float posx, float posy)
 		{
@@ -75,14 +74,6 @@ namespace PSM_Dorrevex
 		
 		public override void Update(float fTimeInterp)
 		{
-			if(miAliveCount > LIFE_TIME)
-			{
-				miExistsFlag = 0;
-				CUtil.mpYoubunListRef.Remove(this);
-				Destroy();
-				return;
-			}
-			
 			if(FoodTargetExists() == false || CUtil.RandInterp(50) == 0)
 			{
 				float fDistSqrd = EAT_SEARCH_RANGE * EAT_SEARCH_RANGE;
