@@ -96,6 +96,7 @@ namespace PSM_Dorrevex
             {
                 CLocalize.SetLanguage((DorrevexLocalize.UILanguage)CSaveData.miLanguageSetting);
             }
+            Console.WriteLine("Error scene: " + meErrorType);
 
             LoadTextures();
 

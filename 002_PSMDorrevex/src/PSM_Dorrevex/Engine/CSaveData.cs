@@ -24,7 +24,7 @@ namespace PSM_Dorrevex {
 		private static int miMoriPow;
 
 		//LANGUAGE: 0 english 1 japanese
-		public static int miLanguageSetting;
+		public static int miLanguageSetting = -1;
 
 		public static int MoriPow {
 			get {
