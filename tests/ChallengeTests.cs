@@ -85,8 +85,9 @@ namespace PSM_Dorrevex.Tests
 			Assert.True(strOut.IndexOf("opening03_en.png") > iOpening && strOut.IndexOf("opening05_en.png") > strOut.IndexOf("opening04_en.png"));
 			Assert.DoesNotContain("haikei1.png", strOut);
 			Assert.DoesNotContain("ending01_en.png", strOut);
-			// Campaign 1 (stage 53) is played on the second background
+			// Campaign 1 (stage 53): the second background and its own track
 			Assert.True(strOut.IndexOf("haikei2.png") > strOut.IndexOf("opening05_en.png"), "campaign 1 did not start after the opening");
+			Assert.Contains("Music: /Application/res/music/mp3/campain1.mp3", strOut);
 			Assert.StartsWith("1," + string.Concat(Enumerable.Repeat("0,", 49)) + "1,1,1,0,0,0,1,1,", GameRun.Save("stageunlocks.dat"));
 		}
 
