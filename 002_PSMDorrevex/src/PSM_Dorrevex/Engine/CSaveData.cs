@@ -491,7 +491,6 @@ namespace PSM_Dorrevex {
 
 		public static bool SaveLanguageSettings() {
 			TextWriter SaveFileWriter;
-			SaveFileWriter = new StreamWriter(@"/Documents/language.dat", false);
 
 			if(miLanguageSetting < 0) {
 				miLanguageSetting = 1;//default Japanese
@@ -504,6 +503,7 @@ namespace PSM_Dorrevex {
 
 			//Write to Disk
 			try {
+				SaveFileWriter = new StreamWriter(@"/Documents/language.dat", false);
 				SaveFileWriter.Write(strLanguageSetting);
 			} catch(System.Exception) {
 				return true;
