@@ -14,7 +14,6 @@ namespace Sce.PlayStation.Core.Graphics
 		None,
 		Rgba,
 		Rgba4444,
-		Rgba4 = Rgba4444,
 		Rgb565,
 		Depth24Stencil8,
 	}
