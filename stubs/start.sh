@@ -9,8 +9,9 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 dotnet build "$root/002_PSMDorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo -clp:ErrorsOnly >&2
 out="$root/002_PSMDorrevex/bin/Release/net10.0"
 mkdir -p "$root/Documents"
-ln -sfn "$out" /Application
-ln -sfn "$root/Documents" /Documents
+for d in /Application /Documents; do [ -L $d ] || rmdir $d 2>/dev/null || true; done
+ln -sfnT "$out" /Application
+ln -sfnT "$root/Documents" /Documents
 [ -n "$PSM_INPUT" ] && export PSM_INPUT=$(realpath "$PSM_INPUT")
 cd /
 exec dotnet "$out/PSM_Dorrevex.dll"
