@@ -17,11 +17,9 @@ namespace Sce.PlayStation.Core.Input
 {
 	public enum TouchStatus
 	{
-		None,
 		Down,
 		Up,
 		Move,
-		Canceled,
 	}
 
 	// X, Y in the device's normalised coordinates: -0.5 (left/top) .. 0.5 (right/bottom).
