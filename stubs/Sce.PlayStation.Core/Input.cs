@@ -1,6 +1,6 @@
 // Stand-in for the PSM runtime (Sce.PlayStation.Core.Input): the touch screen, fed from an input script.
 //
-// Input script (file named by env PSM_INPUT), one event a line; blank lines and "#" comments are ignored:
+// Input script (file named by env PSM_INPUT), one event a line; blank lines are ignored:
 //   <frame> down <x> <y>    a new finger touches (IDs 0, 1, 2... in order of appearance)
 //   <frame> move <x> <y>    the finger still down nearest to (x,y) moves there
 //   <frame> up <x> <y>      the finger still down nearest to (x,y) is lifted there
@@ -98,7 +98,7 @@ namespace Sce.PlayStation.Core.Input
 			}
 			foreach (string strLine in File.ReadAllLines(strPath))
 			{
-				string[] rgstrWords = strLine.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				string[] rgstrWords = strLine.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				if (rgstrWords.Length == 0)
 				{
 					continue;
