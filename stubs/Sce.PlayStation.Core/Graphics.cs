@@ -190,8 +190,6 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetColorTarget(Texture2D texture, int level)
 		{
-			miWidth = (texture != null) ? texture.Width : 0;
-			miHeight = (texture != null) ? texture.Height : 0;
 		}
 
 		public void SetDepthTarget(DepthBuffer buffer)
