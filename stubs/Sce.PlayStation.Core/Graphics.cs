@@ -1,4 +1,4 @@
-// Stand-in for the PSM runtime (Sce.PlayStation.Core.Graphics): draws nothing, paces and traces frames.
+// Stand-in for the PSM runtime (Sce.PlayStation.Core.Graphics): keeps the state it is given, draws nothing, paces and traces frames.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -162,6 +162,8 @@ namespace Sce.PlayStation.Core.Graphics
 	{
 		private int miWidth;
 		private int miHeight;
+		private Texture2D mpColorTarget;
+		private DepthBuffer mpDepthTarget;
 
 		public FrameBuffer()
 		{
@@ -190,10 +192,14 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetColorTarget(Texture2D texture, int level)
 		{
+			mpColorTarget = texture;
+			miWidth = (texture != null) ? texture.Width : 0;
+			miHeight = (texture != null) ? texture.Height : 0;
 		}
 
 		public void SetDepthTarget(DepthBuffer buffer)
 		{
+			mpDepthTarget = buffer;
 		}
 
 		public void Dispose()
@@ -250,12 +256,19 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public class VertexBuffer
 	{
+		private int miVertexCount;
+		private int miIndexCount;
+		private VertexFormat[] mrgFormats;
+
 		public VertexBuffer(int vertexCount, params VertexFormat[] formats) : this(vertexCount, 0, formats)
 		{
 		}
 
 		public VertexBuffer(int vertexCount, int indexCount, params VertexFormat[] formats)
 		{
+			miVertexCount = vertexCount;
+			miIndexCount = indexCount;
+			mrgFormats = formats;
 		}
 
 		public void SetVertices(Array vertices)
@@ -283,10 +296,27 @@ namespace Sce.PlayStation.Core.Graphics
 		private static Stopwatch mpClock = Stopwatch.StartNew();
 
 		private FrameBuffer mpScreen = new FrameBuffer(960, 544);
+		private FrameBuffer mpFrameBuffer;
 		private ImageRect mpViewport = new ImageRect(0, 0, 960, 544);
+		private float[] mrgfClearColor = new float[4];
+		private float mfClearDepth = 1.0f;
+		private EnableMode meEnabled;
+		private BlendFuncMode meBlendMode;
+		private BlendFuncFactor meBlendSrc;
+		private BlendFuncFactor meBlendDst;
+		private StencilFuncMode meStencilFunc;
+		private int[] mrgiStencilFunc = new int[3];
+		private StencilOpMode[] mrgeStencilOp = new StencilOpMode[3];
+		private ShaderProgram mpShader;
 		private Texture2D[] mrgpTextures = new Texture2D[8];
+		private VertexBuffer[] mrgpVertexBuffers = new VertexBuffer[4];
 		private int miDrawCount;
 		private List<string> mpDrawnNames = new List<string>();
+
+		public GraphicsContext()
+		{
+			mpFrameBuffer = mpScreen;
+		}
 
 		public FrameBuffer Screen
 		{
@@ -295,6 +325,7 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetFrameBuffer(FrameBuffer buffer)
 		{
+			mpFrameBuffer = (buffer != null) ? buffer : mpScreen;
 		}
 
 		public ImageRect GetViewport()
@@ -314,10 +345,12 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetClearColor(float r, float g, float b, float a)
 		{
+			mrgfClearColor = new float[] { r, g, b, a };
 		}
 
 		public void SetClearDepth(float depth)
 		{
+			mfClearDepth = depth;
 		}
 
 		public void Clear()
@@ -330,26 +363,35 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void Enable(EnableMode mode)
 		{
+			meEnabled |= mode;
 		}
 
 		public void Disable(EnableMode mode)
 		{
+			meEnabled &= ~mode;
 		}
 
 		public void SetBlendFunc(BlendFuncMode mode, BlendFuncFactor src, BlendFuncFactor dst)
 		{
+			meBlendMode = mode;
+			meBlendSrc = src;
+			meBlendDst = dst;
 		}
 
 		public void SetStencilFunc(StencilFuncMode mode, int reference, int compareMask, int writeMask)
 		{
+			meStencilFunc = mode;
+			mrgiStencilFunc = new int[] { reference, compareMask, writeMask };
 		}
 
 		public void SetStencilOp(StencilOpMode fail, StencilOpMode depthFail, StencilOpMode pass)
 		{
+			mrgeStencilOp = new StencilOpMode[] { fail, depthFail, pass };
 		}
 
 		public void SetShaderProgram(ShaderProgram program)
 		{
+			mpShader = program;
 		}
 
 		public void SetTexture(int index, Texture2D texture)
@@ -359,6 +401,7 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetVertexBuffer(int index, VertexBuffer buffer)
 		{
+			mrgpVertexBuffers[index] = buffer;
 		}
 
 		// Draws nothing: counts the draw call and notes the texture bound at unit 0.
