@@ -92,7 +92,7 @@ namespace PSM_Dorrevex.Tests
 		}
 
 		[Fact]
-		public void SakamotoText_TogglesTheOtherTitleTrack_AndTheMenuKeepsIt()
+		public void SakamotoText_TogglesTheOtherTitleTrack_StartOpensTheMenu_WhichKeepsIt()
 		{
 			string strOut = GameRun.Play(SKIP_SPLASH + Tap(360, SAKAMOTO_EN) + Tap(390, SAKAMOTO_EN) + Tap(420, SAKAMOTO_EN)
 				+ Tap(450, START) + "560 quit\n");
@@ -103,14 +103,5 @@ namespace PSM_Dorrevex.Tests
 				Music(strOut));
 		}
 
-		[Fact]
-		public void TitleStart_OpensTheChallengeMenu()
-		{
-			List<string> pScreens = Screens(GameRun.Play(SKIP_SPLASH + Tap(360, START) + "480 quit\n"));
-
-			Assert.Equal("title_en.png change_icon.png titlebanner_en.png", pScreens[5]);
-			Assert.StartsWith("gamemenu.png", pScreens[6]);
-			Assert.Contains("gamemenu2.png", pScreens.Last());
-		}
 	}
 }
