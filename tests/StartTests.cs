@@ -102,6 +102,5 @@ namespace PSM_Dorrevex.Tests
 			Assert.Equal(new string[] { "title_menu.mp3", "20130407_PYGMY_PSKMT_1loop.mp3", "title_menu.mp3", "20130407_PYGMY_PSKMT_1loop.mp3" },
 				Music(strOut));
 		}
-
 	}
 }
