@@ -103,7 +103,7 @@ namespace PSM_Dorrevex
 				miAliveCount = 0;
 				
 				miExistsFlag = 0;
-				CUtil.mpHanaListRef.Remove(this);
+				CUtil.mpKindListLookup[miUnitKind2].Remove(this);
 				
 				mpAnimState.ChangeAnimation(pAnimTables[2] );
 				

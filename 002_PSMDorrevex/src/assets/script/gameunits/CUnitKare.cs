@@ -1,66 +1,13 @@
 namespace PSM_Dorrevex
 {
-	public class CUnitKare : CUnitBase
+	// 枯れた植物：死体と同じく、しばらくすると養分を落として消える
+	public class CUnitKare : CUnitShitai
 	{
-		public CUnitKare(CUnitBase pParent)
+		public CUnitKare(CUnitBase pParent) : base(pParent)
 		{
-			miExistsFlag = 1;
-			mfPosX = pParent.mfPosX;
-			mfPosY = pParent.mfPosY;
-			miAliveCount = 0;
-			miAnimState = pParent.miAnimState;
-			
-			miDestWidth = pParent.miDestWidth;
-			miDestHeight = pParent.miDestHeight;
-			
 			// Hana and NGK have already turned themselves into kind 50 and keep their own kind in miUnitKind2
 			miUnitKind2 = (pParent.miUnitKind == CDefines.KARE) ? pParent.miUnitKind2 : pParent.miUnitKind;
 			miUnitKind = CDefines.KARE;
-			miUnitID = pParent.miUnitID;
-			miUnitState_Count = 0;
-			mpAnimState = pParent.mpAnimState;
-			mpRefSprite = pParent.mpRefSprite;
-			
-			mfSize = pParent.mfSize;
-		}
-		
-		public override void Update(float fTimeInterp)
-		{
-			if (miAliveCount>300)
-			{
-				// withered plants give back their nutrients: blue (S) then red (N)
-				for(int iColor = 0; iColor<2; iColor++)
-				{
-					int iNumItemsToProduce = (iColor==0) ? CharPara.mpParams[miUnitID].miYouBunS_DropAmt : CharPara.mpParams[miUnitID].miYouBunN_DropAmt;
-					for(int i = 0; i<iNumItemsToProduce; i++)
-					{
-						float fThisItemX = mfPosX;
-						float fThisItemY = mfPosY;
-						
-						if (iNumItemsToProduce>1)
-						{
-							fThisItemX += CUtil.Rand%20-10;
-							fThisItemY += CUtil.Rand%20-10;
-						}
-						
-						CUnitYoubun pMyItem = new CUnitYoubun(iColor==1, fThisItemX, fThisItemY);
-						CUtil.mpYoubunListRef.Add(pMyItem);
-					}
-				}
-				
-				miExistsFlag = 0;
-				CUtil.mpKareListRef.Remove(this);
-				Destroy();
-				return;
-			}
-			
-			UpdateCommon(fTimeInterp);
-			CullQuad();
-		}
-		
-		public override void UpdateAnimation(float fTimeInterp)
-		{
-			mpAnimState.Update(fTimeInterp);
 		}
 	}
 }

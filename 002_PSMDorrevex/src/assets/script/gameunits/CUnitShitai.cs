@@ -72,7 +72,7 @@ namespace PSM_Dorrevex
 					CUtil.mpYoubunListRef.Add(pMyFutsuItem);
 				}
 
-				CUtil.mpShitaiListRef.Remove(this);
+				CUtil.mpKindListLookup[miUnitKind].Remove(this);
 				Destroy();
 				return;
 			}
