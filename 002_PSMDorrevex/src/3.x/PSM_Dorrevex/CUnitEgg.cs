@@ -52,8 +52,6 @@ namespace PSM_Dorrevex
 				return;
 			}
 
-			int		i = 0;
-
 			if ( miAliveCount > 1000 )
 			{	// 1000以上経過したら、かえます。
 
@@ -61,56 +59,7 @@ namespace PSM_Dorrevex
 					 mfPosY > 0 && mfPosY < 540.0f )
 				{	// 生まれる動物を、時間によって変化させます。
 
-					Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.puu76_sWAV, 1.0f, true );
-
-					int		nowHour = CUtil.mpCurTime.TimeOfDay.Hours;
-					int		nowDayOfWeek = (int)CUtil.mpCurTime.DayOfWeek;	//日（0） ～ 土（6）
-
-
-					if ( nowHour >= 18 || nowHour < 6 )
-					{	// 夜
-						i = 2;
-					}
-					else
-					{	// 昼
-						i = 1;
-					}
-					int	kindToUseFromCharParam = miUnitID;
-					for ( int paramNum = 0; paramNum < 50; paramNum++ )
-					{
-						if ( miUnitID == CharPara.mpParams[paramNum].miOriginalID )		// mutant type
-						{
-							if ( i == CharPara.mpParams[paramNum].miAshuTime || 
-								 CharPara.mpParams[paramNum].miAshuTime == 0 )
-							{	
-								if ( nowDayOfWeek + 1 == CharPara.mpParams[paramNum].miAshuDay ||
-									 CharPara.mpParams[paramNum].miAshuDay == 0 )
-								{
-									if ( CSaveData.MoriPow > CharPara.mpParams[paramNum].miAshuMoriPowerReq &&
-										 CUtil.Rand%CharPara.mpParams[paramNum].miAshuChance == 0 )
-									{
-										kindToUseFromCharParam = paramNum;
-									}
-								}
-							}
-						}
-					}
-
-					CUnitBase	newUnit = CMissionScene.CreateUnit( miUnitKind2, kindToUseFromCharParam, mfPosX, mfPosY );
-					CUtil.mpKindListLookup[newUnit.miUnitKind].Add( newUnit );
-
-					// 孵化の時のエフェクト
-					CUnitEffect		egge2 = new CUnitEffect( 290, 0 );			// pop!
-					egge2.miExistsFlag = 1;
-					egge2.miUnitKind = 80;
-					egge2.miUnitKind2 = 290;
-					egge2.mfSize = 0.1f;
-					egge2.miAliveCount = 0;
-					egge2.mfPosX = mfPosX;
-					egge2.mfPosY = mfPosY+3;
-					egge2.mfQArcTan_Radians = 0.0f;
-				
-					CUtil.mpEffectListRef.Add( egge2 );
+					Hatch();
 
 					// kie
 					miExistsFlag = 0;
@@ -222,28 +171,7 @@ namespace PSM_Dorrevex
 			}
 			if ( thisIsEvo )
 			{	// 進化するときはエフェクトがついていて欲しいものだ。
-				Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.puu76_sWAV, 1.0f, true );
-				// star
-				for ( int i2 = 0; i2 < 10; i2++ )
-				{
-					CUnitEffect		thisEffect = new CUnitEffect( 304, 12 );		// star
-					thisEffect.miExistsFlag = 1;
-					thisEffect.miUnitKind = 80;
-					thisEffect.miUnitKind2 = 304;
-					thisEffect.mfSize = 0.8f;							// ちっさめ
-					thisEffect.miAliveCount = 0;
-					thisEffect.mfPosX = mfPosX;
-					thisEffect.mfPosY = mfPosY;
-					thisEffect.mfQArcTan_Radians = 0.0f;
-
-					// +- 5
-					thisEffect.mfVelX = ( CUtil.Rand%100-50 )/10.0f;
-					thisEffect.mfVelY = ( CUtil.Rand%100-50 )/10.0f;
-					thisEffect.mfVelZ = -(CUtil.Rand%100)/5.0f;
-					thisEffect.mfQVArcTan_Radians = ( CUtil.Rand%50-20 )/10.0f;
-
-					CUtil.mpEffectListRef.Add( thisEffect );
-				}
+				PlayEvolutionEffect();
 
 				// spawn 12 eggs.
 				for ( int i2 = 0; i2 < 12; i2++ )
@@ -282,6 +210,89 @@ namespace PSM_Dorrevex
 
 			UpdateCommon( fTimeInterp );
 			CullQuad();
+		}
+
+		// 時間・曜日・森パワーで突然変異を選んで生まれ、ポンと出る
+		protected void Hatch()
+		{
+			Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.puu76_sWAV, 1.0f, true );
+
+			int		i = 0;
+			int		nowHour = CUtil.mpCurTime.TimeOfDay.Hours;
+			int		nowDayOfWeek = (int)CUtil.mpCurTime.DayOfWeek;	//日（0） ～ 土（6）
+
+
+			if ( nowHour >= 18 || nowHour < 6 )
+			{	// 夜
+				i = 2;
+			}
+			else
+			{	// 昼
+				i = 1;
+			}
+			int	kindToUseFromCharParam = miUnitID;
+			for ( int paramNum = 0; paramNum < 50; paramNum++ )
+			{
+				if ( miUnitID == CharPara.mpParams[paramNum].miOriginalID )		// mutant type
+				{
+					if ( i == CharPara.mpParams[paramNum].miAshuTime || 
+						 CharPara.mpParams[paramNum].miAshuTime == 0 )
+					{	
+						if ( nowDayOfWeek + 1 == CharPara.mpParams[paramNum].miAshuDay ||
+							 CharPara.mpParams[paramNum].miAshuDay == 0 )
+						{
+							if ( CSaveData.MoriPow > CharPara.mpParams[paramNum].miAshuMoriPowerReq &&
+								 CUtil.Rand%CharPara.mpParams[paramNum].miAshuChance == 0 )
+							{
+								kindToUseFromCharParam = paramNum;
+							}
+						}
+					}
+				}
+			}
+
+			CUnitBase	newUnit = CMissionScene.CreateUnit( miUnitKind2, kindToUseFromCharParam, mfPosX, mfPosY );
+			CUtil.mpKindListLookup[newUnit.miUnitKind].Add( newUnit );
+
+			// 孵化の時のエフェクト
+			CUnitEffect		egge2 = new CUnitEffect( 290, 0 );			// pop!
+			egge2.miExistsFlag = 1;
+			egge2.miUnitKind = 80;
+			egge2.miUnitKind2 = 290;
+			egge2.mfSize = 0.1f;
+			egge2.miAliveCount = 0;
+			egge2.mfPosX = mfPosX;
+			egge2.mfPosY = mfPosY+3;
+			egge2.mfQArcTan_Radians = 0.0f;
+		
+			CUtil.mpEffectListRef.Add( egge2 );
+		}
+
+		// 進化するときの音と星
+		protected void PlayEvolutionEffect()
+		{
+			Pyg_SoundManager.mpInstance.PlaySound( CSoundEffects.puu76_sWAV, 1.0f, true );
+			// star
+			for ( int i2 = 0; i2 < 10; i2++ )
+			{
+				CUnitEffect		thisEffect = new CUnitEffect( 304, 12 );		// star
+				thisEffect.miExistsFlag = 1;
+				thisEffect.miUnitKind = 80;
+				thisEffect.miUnitKind2 = 304;
+				thisEffect.mfSize = 0.8f;							// ちっさめ
+				thisEffect.miAliveCount = 0;
+				thisEffect.mfPosX = mfPosX;
+				thisEffect.mfPosY = mfPosY;
+				thisEffect.mfQArcTan_Radians = 0.0f;
+
+				// +- 5
+				thisEffect.mfVelX = ( CUtil.Rand%100-50 )/10.0f;
+				thisEffect.mfVelY = ( CUtil.Rand%100-50 )/10.0f;
+				thisEffect.mfVelZ = -(CUtil.Rand%100)/5.0f;
+				thisEffect.mfQVArcTan_Radians = ( CUtil.Rand%50-20 )/10.0f;
+
+				CUtil.mpEffectListRef.Add( thisEffect );
+			}
 		}
 
 		public override void UpdateAnimation( float fTimeInterp )
