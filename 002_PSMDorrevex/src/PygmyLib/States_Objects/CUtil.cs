@@ -363,18 +363,18 @@ namespace PSM_Dorrevex
             return new Pyg_RectF(fNewX, fNewY, new Vector2(fNewWidth, fNewHeight)); 
         }
 
-		// シーンID（AllScenesの番号）：miNextScene / miPrevScene
-		public const int TITLE		= (int)AllScenes.SCENE_TITLE;
-		public const int CHALLENGE	= (int)AllScenes.SCENE_CHALLENGE;
-		public const int MISSION	= (int)AllScenes.SCENE_MISSION;
-		public const int BOOK		= (int)AllScenes.SCENE_BOOK;
-		public const int ERROR		= (int)AllScenes.SCENE_ERROR;
-		public const int TEST		= (int)AllScenes.SCENE_TEST;
+        // シーンID（AllScenesの番号）：miNextScene / miPrevScene
+        public const int TITLE = (int)AllScenes.SCENE_TITLE;
+        public const int CHALLENGE = (int)AllScenes.SCENE_CHALLENGE;
+        public const int MISSION = (int)AllScenes.SCENE_MISSION;
+        public const int BOOK = (int)AllScenes.SCENE_BOOK;
+        public const int ERROR = (int)AllScenes.SCENE_ERROR;
+        public const int TEST = (int)AllScenes.SCENE_TEST;
 
-		// シーン状態：miState
-		public const int SCENE_WAIT				= Pyg_Scene.STATE_START;
-		public const int SCENE_LOADING			= Pyg_Scene.STATE_LOADING;
-		public const int SCENE_DOSTANDBY		= Pyg_Scene.STATE_STANDBY;
-		public const int SCENE_STANDBYFINISH	= Pyg_Scene.STATE_FINISH;
+        // シーン状態：miState
+        public const int SCENE_WAIT = Pyg_Scene.STATE_START;
+        public const int SCENE_LOADING = Pyg_Scene.STATE_LOADING;
+        public const int SCENE_DOSTANDBY = Pyg_Scene.STATE_STANDBY;
+        public const int SCENE_STANDBYFINISH = Pyg_Scene.STATE_FINISH;
 	}
 }
