@@ -1,10 +1,11 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 using Xunit;
+
+using static PSM_Dorrevex.Tests.GameRun;
 
 namespace PSM_Dorrevex.Tests
 {
@@ -30,15 +31,6 @@ namespace PSM_Dorrevex.Tests
 		{
 			int iStart = strOut.IndexOf("frame " + iFrame + " draws");
 			return strOut.Substring(iStart, strOut.IndexOf('\n', iStart) - iStart);
-		}
-
-		static void FreshDocuments()
-		{
-			if (Directory.Exists(GameRun.Documents))
-			{
-				Directory.Delete(GameRun.Documents, true);
-			}
-			Directory.CreateDirectory(GameRun.Documents);
 		}
 
 		[Fact]
@@ -119,15 +111,7 @@ namespace PSM_Dorrevex.Tests
 		public async Task Book_SpeciesFileCorruptedAfterStart_ShowsErrorScreen()
 		{
 			FreshDocuments();
-			// The start check has passed once it has written language.dat, the last file it looks at.
-			Task pCorrupt = Task.Run(() =>
-			{
-				for (int i = 0; (i < 3000) && !File.Exists(Path.Combine(GameRun.Documents, "language.dat")); i++)
-				{
-					Thread.Sleep(10);
-				}
-				File.WriteAllText(Path.Combine(GameRun.Documents, "speciesunlocks.dat"), "garbage");
-			});
+			Task pCorrupt = AfterStartCheck(() => File.WriteAllText(Path.Combine(GameRun.Documents, "speciesunlocks.dat"), "garbage"));
 
 			string strOut = GameRun.Play(ToMenu() + BOOK_FROM_MENU + "540 quit\n", "en-US", true);
 			await pCorrupt;

@@ -2,10 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 using Xunit;
+
+using static PSM_Dorrevex.Tests.GameRun;
 
 namespace PSM_Dorrevex.Tests
 {
@@ -36,11 +37,6 @@ namespace PSM_Dorrevex.Tests
 			return pScript.Append((MENU + iQuit) + " quit\n").ToString();
 		}
 
-		static string Tap(int iFrame, string strPos)
-		{
-			return iFrame + " down " + strPos + "\n" + (iFrame + 2) + " up " + strPos + "\n";
-		}
-
 		// A finger down at (430, iY) moving iStep px a frame: 5 px drags the tiles, 40 px flicks them off to the next page.
 		static string Drag(int iFrame, int iY, int iStep)
 		{
@@ -61,11 +57,7 @@ namespace PSM_Dorrevex.Tests
 				bool bOpen = (i < iOpenStages) || (i == 50) || (i == 51) || (i >= 56) || (bCampaignsWon && (i >= 52));
 				pFile.Append(bOpen ? "1," : "0,");
 			}
-			if (Directory.Exists(GameRun.Documents))
-			{
-				Directory.Delete(GameRun.Documents, true);
-			}
-			Directory.CreateDirectory(GameRun.Documents);
+			FreshDocuments();
 			File.WriteAllText(Path.Combine(GameRun.Documents, "stageunlocks.dat"), pFile.ToString());
 		}
 
@@ -124,19 +116,11 @@ namespace PSM_Dorrevex.Tests
 		[Fact]
 		public async Task CorruptStageUnlocks_OnEnteringTheMenu_ErrorSceneAndFileDeleted()
 		{
-			if (Directory.Exists(GameRun.Documents))
-			{
-				Directory.Delete(GameRun.Documents, true);
-			}
-			Task<string> pRun = Task.Run(() => GameRun.Play(Script("", 100), "en-US", true));
-			// The save files are checked at start (language.dat last); spoil stageunlocks.dat after that, on the title.
-			string strLanguage = Path.Combine(GameRun.Documents, "language.dat");
-			for (int i = 0; (i < 600) && !File.Exists(strLanguage); i++)
-			{
-				Thread.Sleep(50);
-			}
-			File.WriteAllText(Path.Combine(GameRun.Documents, "stageunlocks.dat"), "1,0,x,");
-			string strOut = await pRun;
+			FreshDocuments();
+			// spoiled after the start check, on the title
+			Task pCorrupt = AfterStartCheck(() => File.WriteAllText(Path.Combine(GameRun.Documents, "stageunlocks.dat"), "1,0,x,"));
+			string strOut = GameRun.Play(Script("", 100), "en-US", true);
+			await pCorrupt;
 
 			Assert.True(strOut.IndexOf("gamou01a.png") > strOut.IndexOf("title_en.png"), "the error scene did not follow the title");
 			Assert.DoesNotContain("gamemenu2.png", strOut);

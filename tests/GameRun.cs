@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 
 using Xunit;
 
@@ -22,9 +26,9 @@ namespace PSM_Dorrevex.Tests
 		// Runs the game to the script's quit; returns what it printed (with the frame trace).
 		public static string Play(string strScript, string strLanguage = "en-US", bool bKeepDocuments = false)
 		{
-			if (!bKeepDocuments && Directory.Exists(Documents))
+			if (!bKeepDocuments)
 			{
-				Directory.Delete(Documents, true);
+				FreshDocuments();
 			}
 			Directory.CreateDirectory(Documents);
 			string strScriptPath = Documents + ".input";
@@ -48,6 +52,42 @@ namespace PSM_Dorrevex.Tests
 				Assert.True(pGame.ExitCode == 0, "the game failed: " + pErr.Result);
 				return pOut.Result;
 			}
+		}
+
+		// A new device's empty /Documents.
+		public static void FreshDocuments()
+		{
+			if (Directory.Exists(Documents))
+			{
+				Directory.Delete(Documents, true);
+			}
+			Directory.CreateDirectory(Documents);
+		}
+
+		// A finger down at the screen point "x y" on iFrame, up two frames later.
+		public static string Tap(int iFrame, string strPoint)
+		{
+			return iFrame + " down " + strPoint + "\n" + (iFrame + 2) + " up " + strPoint + "\n";
+		}
+
+		// The music tracks in the order they started (the music manager's "Music: <file>" lines).
+		public static List<string> Music(string strOut)
+		{
+			return strOut.Split('\n').Where(s => s.StartsWith("Music: ")).Select(s => Path.GetFileName(s.Trim())).ToList();
+		}
+
+		// Once the start check has passed (language.dat is the last save it writes), pSpoil spoils a save, as if by hand.
+		public static Task AfterStartCheck(Action pSpoil)
+		{
+			return Task.Run(() =>
+			{
+				string strLanguage = Path.Combine(Documents, "language.dat");
+				for (int i = 0; (i < 3000) && !File.Exists(strLanguage); i++)
+				{
+					Thread.Sleep(10);
+				}
+				pSpoil();
+			});
 		}
 
 		public static string Save(string strName)

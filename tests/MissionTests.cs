@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 using Xunit;
+
+using static PSM_Dorrevex.Tests.GameRun;
 
 namespace PSM_Dorrevex.Tests
 {
@@ -20,11 +21,6 @@ namespace PSM_Dorrevex.Tests
 		// stage_s1 Ten eggs (340,260) (400,260) (460,260) on the screen (arena × 1.2); the eight of stage_s53/57 at y 312 and 384.
 		const string EGG1 = "408 312", EGG2 = "480 312", EGG3 = "552 312";
 		static readonly int[] FRIENDS_X = { 372, 444, 516, 588 };
-
-		static string Tap(int iFrame, string strPoint)
-		{
-			return iFrame + " down " + strPoint + "\n" + (iFrame + 2) + " up " + strPoint + "\n";
-		}
 
 		// A tap on each splash logo, Start on the title, then the menu item twice (select, play) and the mission text away.
 		static string ToStage(string strMenuItem)
@@ -50,20 +46,6 @@ namespace PSM_Dorrevex.Tests
 				}
 			}
 			return pFrames;
-		}
-
-		static List<string> Music(string strOut)
-		{
-			return strOut.Split('\n').Where(s => s.StartsWith("Music: ")).Select(s => Path.GetFileName(s.Trim())).ToList();
-		}
-
-		static void FreshDocuments()
-		{
-			if (Directory.Exists(GameRun.Documents))
-			{
-				Directory.Delete(GameRun.Documents, true);
-			}
-			Directory.CreateDirectory(GameRun.Documents);
 		}
 
 		[Fact]
@@ -129,14 +111,9 @@ namespace PSM_Dorrevex.Tests
 		public async Task Stage1_GiveUpYes_SaveFails_ShowsErrorScreen()
 		{
 			FreshDocuments();
-			// Once the start check has passed (language.dat is the last file it writes), moripow.dat can't be written.
-			Task pBlock = Task.Run(() =>
+			// After the start check, moripow.dat can't be written.
+			Task pBlock = AfterStartCheck(() =>
 			{
-				string strLanguage = Path.Combine(GameRun.Documents, "language.dat");
-				for (int i = 0; (i < 3000) && !File.Exists(strLanguage); i++)
-				{
-					Thread.Sleep(10);
-				}
 				File.Delete(Path.Combine(GameRun.Documents, "moripow.dat"));
 				Directory.CreateDirectory(Path.Combine(GameRun.Documents, "moripow.dat"));
 			});

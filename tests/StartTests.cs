@@ -5,6 +5,8 @@ using System.Linq;
 
 using Xunit;
 
+using static PSM_Dorrevex.Tests.GameRun;
+
 namespace PSM_Dorrevex.Tests
 {
 	// The start of the game: splash, title, its overlays, the language, the secret music, the way to the menu.
@@ -15,11 +17,6 @@ namespace PSM_Dorrevex.Tests
 			+ "210 down 480 272\n212 up 480 272\n270 down 480 272\n272 up 480 272\n";
 		// Screen points of the title (CTitleScene.CreateButtons; CFloatingBanner.GetSakamotoKyoujuMojiRectangle, English)
 		const string START = "243 504", CREDIT = "542 504", HELP = "778 504", LANGUAGE = "802 58", SAKAMOTO_EN = "78 100", MIDDLE = "480 272";
-
-		static string Tap(int iFrame, string strPoint)
-		{
-			return iFrame + " down " + strPoint + "\n" + (iFrame + 2) + " up " + strPoint + "\n";
-		}
 
 		// The screens in turn: the textures drawn each frame, repeats and empty frames dropped.
 		static List<string> Screens(string strOut)
@@ -38,11 +35,6 @@ namespace PSM_Dorrevex.Tests
 				}
 			}
 			return pScreens;
-		}
-
-		static List<string> Music(string strOut)
-		{
-			return strOut.Split('\n').Where(s => s.StartsWith("Music: ")).Select(s => Path.GetFileName(s.Trim())).ToList();
 		}
 
 		[Fact]
