@@ -26,8 +26,8 @@ namespace Dorrevex.Tests
 
 		static UnitTests()
 		{
-			// /Application is the package content, as stubs/start.sh maps it
-			Process.Start("ln", new string[] { "-sfnT", AppContext.BaseDirectory, "/Application" }).WaitForExit();
+			// /Application is the package content, as stubs/start.sh maps it (an empty folder a game run left gives way)
+			Process.Start("sh", new string[] { "-c", "[ -L /Application ] || rmdir /Application 2>/dev/null; ln -sfnT \"$0\" /Application", AppContext.BaseDirectory }).WaitForExit();
 			if (Pyg_Graphics.mpInstance == null)
 			{
 				new Pyg_Graphics().Init(PixelFormat.Rgba, PixelFormat.Depth24Stencil8);
