@@ -20,7 +20,7 @@ namespace PSM_Dorrevex.Tests
 
 		// The device's folders, as stubs/start.sh maps them, but in a mount namespace of the run's own, so that
 		// runs don't disturb each other: /Application is the package content, /Documents a fresh folder unless bKeepDocuments.
-		const string MAP_DEVICE = "for d in /Application /Documents; do [ -e $d ] || mkdir -p $(readlink -f $d); done; "
+		const string MAP_DEVICE = "for d in /Application /Documents; do [ -e $d ] || mkdir -p $(readlink -m $d); done; "
 			+ "mount --bind \"$0\" /Application && mount --bind \"$1\" /Documents && cd / && exec dotnet /Application/PSM_Dorrevex.dll";
 
 		// Runs the game to the script's quit; returns what it printed (with the frame trace).
