@@ -90,40 +90,46 @@ namespace PSM_Pygmy_Lib
         {
             //get list of things to be removed
             List<Pyg_BatchBase> pRemoveList = new List<Pyg_BatchBase>();
-            foreach (Pyg_BatchBase pB in mpBatchDestroyList)
+            lock (mpoBatchMgrMutex_DestroyList)
             {
-                bool bHasLeftOverQueue = false;
-                for (int i = 0; i < miThreadDataCount; ++i)
+                foreach (Pyg_BatchBase pB in mpBatchDestroyList)
                 {
-                    if (pB.miCurrentPrimativeCount[i] != 0)
-                        bHasLeftOverQueue = true;
-                }
-
-                if (bHasLeftOverQueue == false)
-                    pRemoveList.Add(pB);
-                else
-                {
-                    string msg = "WARNING: Disposing of Batch with un-rendered primatives! Count: ";
+                    bool bHasLeftOverQueue = false;
                     for (int i = 0; i < miThreadDataCount; ++i)
                     {
-                        msg += " " + pB.miCurrentPrimativeCount[i];
+                        if (pB.miCurrentPrimativeCount[i] != 0)
+                            bHasLeftOverQueue = true;
                     }
-                    if (Pyg_Debug.mbDebug_BatchText == true)
-                        Console.WriteLine(msg);
-                    pRemoveList.Add(pB);
+
+                    if (bHasLeftOverQueue == false)
+                        pRemoveList.Add(pB);
+                    else
+                    {
+                        string msg = "WARNING: Disposing of Batch with un-rendered primatives! Count: ";
+                        for (int i = 0; i < miThreadDataCount; ++i)
+                        {
+                            msg += " " + pB.miCurrentPrimativeCount[i];
+                        }
+                        if (Pyg_Debug.mbDebug_BatchText == true)
+                            Console.WriteLine(msg);
+                        pRemoveList.Add(pB);
+                    }
                 }
-            }
-            //remove them from the destroy list
-            foreach (Pyg_BatchBase pB in pRemoveList)
-            {
-                mpBatchDestroyList.Remove(pB);
+                //remove them from the destroy list
+                foreach (Pyg_BatchBase pB in pRemoveList)
+                {
+                    mpBatchDestroyList.Remove(pB);
+                }
             }
 
             //remove the batches from the main list and destroy them
-            foreach (Pyg_BatchBase pB in pRemoveList)
+            lock (mpoBatchMgrMutex_MainList)
             {
-                mpBatchList.Remove(pB);
-                pB.Dispose();
+                foreach (Pyg_BatchBase pB in pRemoveList)
+                {
+                    mpBatchList.Remove(pB);
+                    pB.Dispose();
+                }
             }
 
             //cleanup
@@ -157,9 +163,12 @@ namespace PSM_Pygmy_Lib
         {
             if (mpBatchList != null)
             {
-                foreach (Pyg_BatchBase pB in mpBatchList)
+                lock (mpoBatchMgrMutex_MainList)
                 {
-                    pB.FlushUpdateAndRender();
+                    foreach (Pyg_BatchBase pB in mpBatchList)
+                    {
+                        pB.FlushUpdateAndRender();
+                    }
                 }
             }
         }
