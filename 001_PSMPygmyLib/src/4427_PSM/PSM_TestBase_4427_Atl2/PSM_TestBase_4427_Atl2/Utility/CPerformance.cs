@@ -492,7 +492,9 @@ namespace MeasurePerformance
             {
                 pos.X = mojiIndex * FONT_WIDTH;
                 pos.Y = miMojiLineNumber * FONT_HEIGHT;
-                pImage.DrawImage(mpMojiImageDict[str[mojiIndex].ToString()], pos);                
+                Image pMoji;
+                if (mpMojiImageDict.TryGetValue(str[mojiIndex].ToString(), out pMoji))
+                    pImage.DrawImage(pMoji, pos);
             }
             ++miMojiLineNumber;
         }
