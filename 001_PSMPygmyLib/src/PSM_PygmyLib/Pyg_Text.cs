@@ -143,7 +143,8 @@ namespace PSM_Pygmy_Lib
 			Pyg_Graphics.mpInstance.mpTextureMgr.RemoveTexture(mpStaticTextList[id].miTexID);
 
 			//Delete from dictionary(DON'T CALL DISPOSE, it will free the entire work func)
-			mpDictStaticTextLookup.Remove(mpStaticTextList[id].mstrText);
+			if (mpDictStaticTextLookup.ContainsKey(mpStaticTextList[id].mstrText) && mpDictStaticTextLookup[mpStaticTextList[id].mstrText] == id)
+				mpDictStaticTextLookup.Remove(mpStaticTextList[id].mstrText);
 
 			//Delete from array
 			mpStaticTextList[id] = null;
@@ -266,7 +267,7 @@ namespace PSM_Pygmy_Lib
 						startX += pFont.GetTextWidth(arrWithoutBrackets[j]);
 					}
 
-					if (iconArray.Count > 0 && j < iconArray.Count)
+					if (iconArray.Count > 0 && j < iconArray.Count && mpIconsImg != null && mpDictIconRectLookup != null)
 					{
 						if (mpDictIconRectLookup.ContainsKey(iconArray[j]))
 						{
@@ -408,7 +409,7 @@ namespace PSM_Pygmy_Lib
 			}
 
 			//Always create a new dictionary entry
-			mpDictStaticTextLookup.Add(text, retPos);
+			mpDictStaticTextLookup[text] = retPos;
 			return retPos;
 		}
 
