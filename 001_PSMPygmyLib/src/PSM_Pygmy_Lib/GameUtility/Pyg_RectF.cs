@@ -164,6 +164,7 @@ namespace PSM_Pygmy_Lib
             float tempT = mT / pixelHeight;
             mWidth /= pixelWidth;
             mHeight /= pixelHeight;
+            mSubtractor = 0.0f;
             mL = tempL;
             mT = tempT;
         }
