@@ -124,10 +124,13 @@ namespace PSM_Pygmy_Lib
 				lpRegion.mpTileTrimming.ConvertPixelToRelative((float)tileWidthPixels, (float)tileHeightPixels);
 				
 				// Egg versions of data
-				lpRegion.mfEggTrimWidthPx 	= trimmingRectPixels_Egg.Width;
-				lpRegion.mfEggTrimHeightPx = trimmingRectPixels_Egg.Height;
-				lpRegion.mpEggTileTrimming = new Pyg_RectF(trimmingRectPixels_Egg);
-				lpRegion.mpEggTileTrimming.ConvertPixelToRelative((float)tileWidthPixels, (float)tileHeightPixels);
+				if(trimmingRectPixels_Egg != null)
+				{
+					lpRegion.mfEggTrimWidthPx 	= trimmingRectPixels_Egg.Width;
+					lpRegion.mfEggTrimHeightPx = trimmingRectPixels_Egg.Height;
+					lpRegion.mpEggTileTrimming = new Pyg_RectF(trimmingRectPixels_Egg);
+					lpRegion.mpEggTileTrimming.ConvertPixelToRelative((float)tileWidthPixels, (float)tileHeightPixels);
+				}
 				
 				lpRegion.miNegateDestValues	= 0;
 				lpRegion.mfNegateTrimValues	= 1;
