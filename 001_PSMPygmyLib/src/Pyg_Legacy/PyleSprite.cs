@@ -179,6 +179,10 @@ public class Pyg_SpriteAnimation_State
 			if(bNextFrame == true)
 			{
 				miCurFrame = mpCurAnim.GetNextFrameNum(miCurFrame);
+				if(fTimeLeft >= mfTimeWaited)
+				{
+					break;
+				}
 				mfTimeWaited = fTimeLeft;
 			}
 		}
