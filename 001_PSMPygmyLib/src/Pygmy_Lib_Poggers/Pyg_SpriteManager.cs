@@ -153,7 +153,7 @@ namespace PSM_Pygmy_Lib
 
             if (bFoundSprite)
             {
-                mpDestroyDict.Add(spriteKeyTargetForDestruction, tSpriteTargetForDestruction);
+                mpDestroyDict[spriteKeyTargetForDestruction] = tSpriteTargetForDestruction;
             }
         }
 
@@ -172,7 +172,7 @@ namespace PSM_Pygmy_Lib
 
             if (bFoundSprite)
             {
-                mpDestroyDict.Add(spriteKeyTargetForDestruction, tSpriteTargetForDestruction);
+                mpDestroyDict[spriteKeyTargetForDestruction] = tSpriteTargetForDestruction;
             }
         }
 
@@ -187,7 +187,7 @@ namespace PSM_Pygmy_Lib
 
             foreach (KeyValuePair<string, Pyg_TileSprite> keyValuePair in originalDictCopy)
             {
-                mpDestroyDict.Add(keyValuePair.Key, keyValuePair.Value);
+                mpDestroyDict[keyValuePair.Key] = keyValuePair.Value;
             }
         }
 
