@@ -505,6 +505,8 @@ namespace PSM_Pygmy_Lib
 					}
 				}
 
+			} else if(pData.mpStatus == TouchStatus.Up) {
+				RemoveHistory(pData.muiTrackingID);
 			}
 		}
 
@@ -586,6 +588,8 @@ namespace PSM_Pygmy_Lib
 					CallEvent_DragStart(pData.muiTrackingID);
 					meState = ListenerState.WAITING_DRAG_UP;
 				} else {
+					RemoveHistory(pData.muiTrackingID);
+					RemovePinchFinger(pData.muiTrackingID);
 					meState = ListenerState.IDLE;
 				}
 			} else {
@@ -615,7 +619,7 @@ namespace PSM_Pygmy_Lib
 					}
 				} else {
 					if(mbPinchEnabled) {
-						CallEvent_DragEnd(pData.muiTrackingID);
+						CallEvent_DragEnd(muiOtherFingerDownID);
 						CallEvent_PinchStart(pData.muiTrackingID);
 						meState = ListenerState.WAITING_PINCH_UP;
 					}
