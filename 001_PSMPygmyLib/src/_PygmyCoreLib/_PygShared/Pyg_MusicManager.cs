@@ -40,9 +40,10 @@ namespace PSM_Pygmy_Lib
 			get { return mfVolume; }	
 			set
 			{
-				if (value < 0) { mfVolume = 0; return; }
-				if (value > 1.0f) { mfVolume = 1.0f; return; }
+				if (value < 0) value = 0;
+				if (value > 1.0f) value = 1.0f;
 				mfVolume = value;
+				if (mpPlayer != null) mpPlayer.Volume = mfVolume;
 			}
 		}
 
