@@ -280,6 +280,11 @@ namespace PSM_Dorrevex
                 mfVV = 0.08f;
             }
 
+            if (miUnitState == 1 && !FoodTargetExists())
+            {
+                miUnitState = 0;
+            }
+
             if (miUnitState == 1 && FoodTargetExists())
             {
                 float foodDist;
