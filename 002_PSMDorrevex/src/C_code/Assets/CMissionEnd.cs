@@ -666,7 +666,7 @@ namespace PSM_Dorrevex
 
       if (
            amntOfEvil == 0
-           && CMissionScene.miStageCount > 30 * 12 + 10
+           && CMissionScene.miStageCount > 30 * 12 * 60 + 10
          )
       {
         return true;
