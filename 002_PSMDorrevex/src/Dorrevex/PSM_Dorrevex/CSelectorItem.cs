@@ -46,6 +46,7 @@ namespace PSM_Dorrevex
 
 			int iOffset = 0;
 			mpTexOpenOverlayRect = new Pyg_RectF(480 + 47 * iOffset, 600, 480 + 47 * iOffset + 47, 677);
+			mpTexOpenOverlayRect.ConvertPixelToRelative(1023, 1023);
 			
 			mfScale = 1;
 			mfZDepth = 0.5f;
