@@ -2076,7 +2076,7 @@ namespace PSM_Dorrevex {
 			}
 			
 			for(int i = 0; i < miNME_MapSize; i++) {
-				if(miNME_Count[i] >= mfPrevStageCount && miNME_Count[i] <= mfStageCount) {
+				if(miNME_Count[i] >= mfPrevStageCount && miNME_Count[i] < mfStageCount) {
 					if(miNME_Kind[i] == CUtil.KIND_TEKI_EARTHQUAKE) {
 						mpHUD.CreateWarning();
 					} else {
