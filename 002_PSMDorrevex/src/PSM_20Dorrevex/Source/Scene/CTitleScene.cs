@@ -631,7 +631,7 @@ namespace PSM_Dorrevex
 
             
             // Add obi banner
-            depth *= Pyg_Graphics.mpInstance.FarPlane * 0.9f;
+            depth = Pyg_Graphics.mpInstance.FarPlane * 0.9f;
             lfaVertexData = new float[][]
             {
                 //---------
