@@ -230,7 +230,7 @@ namespace PSM_Dorrevex
 
 			shaderMasked.SetTexture(mpBlackTexture);
 			Pyg_Graphics.mpInstance.GContext.Enable(EnableMode.Blend);
-			Pyg_Graphics.mpInstance.GContext.DrawArrays(DrawMode.TriangleStrip, 0, 4);
+			Pyg_Graphics.mpInstance.GContext.DrawArrays(DrawMode.TriangleFan, 0, 4);
 
 			Pyg_ShaderBase	shaderMask	= Pyg_Graphics.ShaderMgr.GetShader("PygShaderMask.cgx");
 			shaderMask.SetAsActiveShader();
@@ -267,11 +267,12 @@ namespace PSM_Dorrevex
 			mpVB_PiPQuad.SetVertices(mpVertData_PiPQuad);
 
 			Pyg_Graphics.mpInstance.GContext.SetVertexBuffer(0, mpVB_PiPQuad);
+			vb.Dispose();
 			Pyg_Graphics.mpInstance.GContext.SetTexture(0, mpPiPTexture);
 			Pyg_Graphics.mpInstance.GContext.SetTexture(1, mpLupeMaskTexture);
 
 			//アルファ抜きは出来てるかな？
-			Pyg_Graphics.mpInstance.GContext.DrawArrays(DrawMode.TriangleStrip, 0, 4);
+			Pyg_Graphics.mpInstance.GContext.DrawArrays(DrawMode.TriangleFan, 0, 4);
 			
 			return;
 		}
