@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace PSM_Dorrevex {
@@ -320,11 +321,11 @@ namespace PSM_Dorrevex {
 					mpParams[i].miHungerStartLimit = System.Convert.ToInt32(mc.Groups[j++].Value.ToString());
 					mpParams[i].miHungerEndLimit = System.Convert.ToInt32(mc.Groups[j++].Value.ToString());
 					mpParams[i].miBirthLimit = System.Convert.ToInt32(mc.Groups[j++].Value.ToString());
-					mpParams[i].mfRandomWalkVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString());
-					mpParams[i].mfChaseFoodVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString());
-					mpParams[i].mfChaseEnemyVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString());
-					mpParams[i].mfSizeInitial = System.Convert.ToSingle(mc.Groups[j++].Value.ToString());
-					mpParams[i].mfSizeIncrement = System.Convert.ToSingle(mc.Groups[j++].Value.ToString());
+					mpParams[i].mfRandomWalkVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString(), CultureInfo.InvariantCulture);
+					mpParams[i].mfChaseFoodVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString(), CultureInfo.InvariantCulture);
+					mpParams[i].mfChaseEnemyVV = System.Convert.ToSingle(mc.Groups[j++].Value.ToString(), CultureInfo.InvariantCulture);
+					mpParams[i].mfSizeInitial = System.Convert.ToSingle(mc.Groups[j++].Value.ToString(), CultureInfo.InvariantCulture);
+					mpParams[i].mfSizeIncrement = System.Convert.ToSingle(mc.Groups[j++].Value.ToString(), CultureInfo.InvariantCulture);
 					mpParams[i].miBirthChance = System.Convert.ToInt32(mc.Groups[j++].Value.ToString());
 					mpParams[i].miBirthNear = System.Convert.ToInt32(mc.Groups[j++].Value.ToString());
 					mpParams[i].miBirthNear_Squared = mpParams[i].miBirthNear * mpParams[i].miBirthNear;
