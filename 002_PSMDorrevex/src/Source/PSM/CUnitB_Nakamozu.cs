@@ -311,6 +311,7 @@ namespace PSM_Dorrevex
                         {
                             miLockFoodID = -1;
                             mpLockFoodRef = tp;
+                            kyori = kyoritemp;
                         }
                     }
                 }
