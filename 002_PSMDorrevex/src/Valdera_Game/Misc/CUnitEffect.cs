@@ -49,6 +49,7 @@ namespace PSM_Dorrevex
             mbSizeTriggersKill = false;
 
             miUnitKind = 80;
+            miUnitKind2 = iUnitKind2;
             mpAnimState.ChangeAnimation(pAnimTables[animState]);
             miAliveCount = 0;
             
