@@ -567,7 +567,7 @@ namespace PSM_Dorrevex
 							pTamaRef.miAliveCount = 0;
 							pTamaRef.mfPosX = mfPosX;
 							pTamaRef.mfPosY = mfPosY;
-							pTamaRef.mfQArcTan_Radians = -2.355f + (float)System.Math.Sqrt( fFoodDistSqrd );
+							pTamaRef.mfQArcTan_Radians = -2.355f;
 							pTamaRef.mfVelX = ( CUtil.Rand % 10 - 5 ) / 10.0f;
 							pTamaRef.mfVelY = ( CUtil.Rand % 10 - 5 ) / 10.0f;
 							pTamaRef.mfPosZ = -320.0f;
