@@ -88,7 +88,7 @@ namespace PSM_Dorrevex
 		void FireRocket( float fAngle )
 		{
 			// the rocket sprite of the quadrant it flies to (UL, UR, DR, DL)
-			int iQuadrant = ( (int)Math.Floor( fAngle * 0.636942f ) + 2 ) % 4;
+			int iQuadrant = ( ( (int)Math.Floor( fAngle * 0.636942f ) + 2 ) % 4 + 4 ) % 4;
 			
 			CUnitTama pTamaRef = new CUnitTama( 130, iQuadrant );
 			pTamaRef.miExistsFlag = 1;
