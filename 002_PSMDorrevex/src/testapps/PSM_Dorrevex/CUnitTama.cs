@@ -352,10 +352,6 @@ namespace PSM_Dorrevex
 						CheckRocketHit( pUnit );
 					}
 					
-					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
-					{
-						CheckRocketHit( pUnit );
-					}
 					foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 					{
 						CheckRocketHit( pUnit );
@@ -488,10 +484,6 @@ namespace PSM_Dorrevex
 					CheckBombHit( pUnit );
 				}
 				
-				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
-				{
-					CheckBombHit( pUnit );
-				}
 				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 				{
 					CheckBombHit( pUnit );
@@ -654,10 +646,6 @@ namespace PSM_Dorrevex
 					CheckNuclearHit( pUnit );
 				}
 				
-				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[40].mpUnits )
-				{
-					CheckNuclearHit( pUnit );
-				}
 				foreach( CUnitBase pUnit in CUtil.mpKindListLookup[42].mpUnits )
 				{
 					CheckNuclearHit( pUnit );
