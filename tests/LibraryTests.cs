@@ -75,10 +75,14 @@ namespace Dorrevex.Tests
 				"5 down 200 200\n65 up 200 200\n" +									// held 1 s: long press
 				"70 down 700 100\n72 move 720 100\n74 move 760 100\n76 up 760 100\n" +	// drag on B
 				"80 down 100 300\n81 down 200 300\n83 move 250 300\n85 up 100 300\n85 up 250 300\n", 90);	// pinch
+			// a pinch whose fingers lift one after the other, then a tap by a finger with a reused ID, as on the device
+			RunScript("1 down 100 300\n2 down 200 300\n4 up 200 300\n6 up 100 300\n", 8);
+			RunScript("1 down 300 400\n3 up 300 400\n", 5);
 			Pyg_TouchInput.DeregisterGestureListener(pA);
 			Pyg_TouchInput.DeregisterGestureListener(pB);
 
 			Assert.Contains("A TapUp 100,100", pLog);
+			Assert.Contains("A TapUp 300,400", pLog);
 			Assert.DoesNotContain("A TapUp 200,200", pLog);
 			Assert.Contains("A LongPStart 200,200", pLog);
 			Assert.Contains("A LongPEnd 200,200", pLog);

@@ -136,6 +136,20 @@ namespace Dorrevex.Tests
 		}
 
 		[Fact]
+		public void ScheduledEnemy_SpawnsOnce_WhenTheStageCountReachesIt()
+		{
+			// stage 7's Sumi is due at count 18000; the mission's wait step at the app's interp of 1, a whole count a frame
+			mpMission.miStep = 2;	// STEP_MISN_WAIT
+			CMissionScene.mfStageCount = 17995.0f;
+			for (int i = 0; i < 10; i++)
+			{
+				mpMission.Update_Running();
+				mpMission.Render();
+			}
+			Assert.IsType<CUnitSumi>(Assert.Single(CUtil.mpTekiListRef.mpUnits));
+		}
+
+		[Fact]
 		public void EnemyAttack_TakesPowerFromAFriend()
 		{
 			CUnitBase pHana = Create(CUtil.KIND_HANA, CUtil.CHARAE_HANA, 100, 100);
@@ -145,6 +159,28 @@ namespace Dorrevex.Tests
 			RunFrames(25);
 			// a bite is 5; the Hana itself loses at most 1 in 25 frames
 			Assert.True(pHana.mfPower <= fPower - 5, "power " + fPower + " -> " + pHana.mfPower);
+		}
+
+		[Fact]
+		public void EnemyWithNothingToEat_WandersWithinTheField()
+		{
+			CUtil.mpTamagoListRef.mpUnits.Clear();
+			CUtil.mpSeedListRef.mpUnits.Clear();
+			CUnitBase pSumi = Create(CUtil.KIND_TEKI_SUMI, 0, 400, 300);
+
+			RunFrames(10000);
+			Assert.InRange(pSumi.mfPosX, -50.0f, 850.0f);
+			Assert.InRange(pSumi.mfPosY, -50.0f, 600.0f);
+		}
+
+		[Fact]
+		public void Mission43_WithNoEnemiesLeft_ClearsOnlyAfterTwelveMinutes()
+		{
+			MissionClearCheck pClearCheck = new CMissionEnd().GetClearDelegate(43);
+			CMissionScene.miStageCount = 30 * 60;	// a minute, at 30 counts a second
+			Assert.False(pClearCheck());
+			CMissionScene.miStageCount = 30 * 12 * 60 + 11;
+			Assert.True(pClearCheck());
 		}
 	}
 }
