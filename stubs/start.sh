@@ -6,8 +6,8 @@
 # Usage: PSM_INPUT=script.txt [PSM_TRACE=1] [PSM_LANGUAGE=ja-JP] bash stubs/start.sh
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
-dotnet build "$root/002_PSMDorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo -clp:ErrorsOnly >&2
-out="$root/002_PSMDorrevex/bin/Release/net10.0"
+dotnet build "$root/PSM_Dorrevex/PSM_Dorrevex.csproj" -c Release -v q -nologo -clp:ErrorsOnly >&2
+out="$root/PSM_Dorrevex/bin/Release/net10.0"
 mkdir -p "$root/Documents"
 for d in /Application /Documents; do [ -L $d ] || rmdir $d 2>/dev/null || true; done
 ln -sfnT "$out" /Application
