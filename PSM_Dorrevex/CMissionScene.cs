@@ -2438,20 +2438,20 @@ namespace PSM_Dorrevex {
 			}
 			if(mbExitScene || mpHUD.mbExitScene) {
 				bool diskCheck1 = CSaveData.DiskSpaceAvailable();
-				bool savedStages = false;
+				bool moriPowerSaveFailed = false;
 				if(diskCheck1) {
-					savedStages = CSaveData.SaveMoriPowerToDisk();
+					moriPowerSaveFailed = CSaveData.SaveMoriPowerToDisk();
 					mbSaveMoriPower = false;
 				}
 				
 				bool diskCheck2 = CSaveData.DiskSpaceAvailable();
-				bool unlockedSpecies = false;
+				bool speciesSaveFailed = false;
 				if(diskCheck2) {
-					unlockedSpecies = CSaveData.SaveUnlockedSpecies();
+					speciesSaveFailed = CSaveData.SaveUnlockedSpecies();
 				}
 				
 				bool diskCheck3 = true;
-				bool unlockedStages = false;
+				bool stagesSaveFailed = false;
 				if(mbSaveStageUnlocks) {
 					int idx = Math.Min(miStageNum, 57);
 					
@@ -2461,7 +2461,7 @@ namespace PSM_Dorrevex {
 						diskCheck3 = CSaveData.DiskSpaceAvailable();
 						
 						if(diskCheck3) {
-							unlockedStages = CSaveData.SaveUnlockedStages();
+							stagesSaveFailed = CSaveData.SaveUnlockedStages();
 						}
 					}
 					
@@ -2473,7 +2473,7 @@ namespace PSM_Dorrevex {
 				}
 				
 				
-				if(diskCheck1 && diskCheck2 != false && diskCheck3 != false && !savedStages && !unlockedSpecies && !unlockedStages) {
+				if(diskCheck1 && diskCheck2 != false && diskCheck3 != false && !moriPowerSaveFailed && !speciesSaveFailed && !stagesSaveFailed) {
 					miState = STATE_MISN_EXIT;
 					miNextScene = NEXT_SCENE_TITLE;
 				}else {
@@ -2487,8 +2487,8 @@ namespace PSM_Dorrevex {
 			if(mpHUD.mbOpenBookScene) {
 				bool diskCheck = CSaveData.DiskSpaceAvailable();
 				if(diskCheck) {
-					bool unlockedSpecies = CSaveData.SaveUnlockedSpecies();
-					if(!unlockedSpecies) {
+					bool speciesSaveFailed = CSaveData.SaveUnlockedSpecies();
+					if(!speciesSaveFailed) {
 						miState = STATE_MISN_OPEN_BOOK;
 						miNextScene = NEXT_SCENE_BICHO;
 					}else {

@@ -79,10 +79,10 @@ namespace PSM_Dorrevex
             miLoadPercent = 0;
 
             bool bSetupLanguageSucceed = SetupLanguage();
-            bool bSaveLanguageSuccess = false;
+            bool bSaveLanguageFailed = false;
             if (bSetupLanguageSucceed && mbSaveLanguageSettings)
             {
-                bSaveLanguageSuccess = CSaveData.SaveLanguageSettings();
+                bSaveLanguageFailed = CSaveData.SaveLanguageSettings();
                 mbSaveLanguageSettings = false;  // Only want to try this once.
             }
 
@@ -116,14 +116,14 @@ namespace PSM_Dorrevex
                 Pyg_MusicManager.mpInstance.PlayMusic(CMusicIDs.title_menu);
             }
 
-            if (bSetupLanguageSucceed && !bSaveLanguageSuccess)
+            if (bSetupLanguageSucceed && !bSaveLanguageFailed)
             {
                 miStep = STEP_TITLE_FADEIN;
                 miState = STATE_RUNNING;
             }
             else
             {
-                if(bSaveLanguageSuccess)
+                if(bSaveLanguageFailed)
                 {
                     CErrorScene.ErrorType = DorrevexError.ERROR_NO_SPACE;
                 }
