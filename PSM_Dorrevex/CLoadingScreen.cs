@@ -132,7 +132,7 @@ namespace PSM_Dorrevex {
 
     public void Destroy() {
       if (mpLoadingBatch != null) {
-        mpLoadingBatch.Dispose();
+        Pyg_Graphics.BatchMgr.RemoveBatch(mpLoadingBatch);
         mpLoadingBatch = null;
       }
 

@@ -40,6 +40,8 @@ namespace Dorrevex.Tests
 		}
 
 		readonly CMissionScene mpMission;
+		readonly int miBatchesBeforeLoading;
+		bool mbDestroyed;
 
 		// Stage 7: 4 Hana seeds, 4 Ten eggs and, later, a Sumi (so its textures are loaded)
 		public UnitTests()
@@ -48,11 +50,17 @@ namespace Dorrevex.Tests
 			mpMission = new CMissionScene();
 			mpMission.miStageNum = 7;
 			mpMission.Initialize();
+			miBatchesBeforeLoading = Pyg_Graphics.BatchMgr.mpBatchList.Count;
 			mpMission.Loading();
 		}
 
 		public void Dispose()
 		{
+			if (mbDestroyed)
+			{
+				return;		// the test did it
+			}
+			mbDestroyed = true;
 			mpMission.Destroy();
 			// its sprites, batches and textures go at the next clean-up, as the next scene (CChallengeScene) does it
 			Pyg_Graphics.mpInstance.mpSpriteMgr.CleanUp();
@@ -171,6 +179,13 @@ namespace Dorrevex.Tests
 			RunFrames(10000);
 			Assert.InRange(pSumi.mfPosX, -50.0f, 850.0f);
 			Assert.InRange(pSumi.mfPosY, -50.0f, 600.0f);
+		}
+
+		[Fact]
+		public void DestroyedMission_LeavesNoBatchInTheManager()
+		{
+			Dispose();	// the mission destroyed, then the next scene's clean-up
+			Assert.Equal(miBatchesBeforeLoading, Pyg_Graphics.BatchMgr.mpBatchList.Count);	// the loading screen's too
 		}
 
 		[Fact]
